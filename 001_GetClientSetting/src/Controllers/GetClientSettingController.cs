@@ -1,0 +1,45 @@
+using System.IO;
+using System.Net.Http;
+using System.Web.Http;
+using System.Web;
+using System.Xml.Linq;
+using System;
+
+namespace GetClientSetting.Controllers
+{
+    public class GetClientSettingController : ApiController
+    {
+        [HttpGet]
+        public SetXmlData ReadCsv()
+        {
+            try { 
+            // 取得するパスを適宜指定
+                string settingPath = Path.Combine(HttpContext.Current.Server.MapPath("~/Setting"), "ClientSetting.xml");
+                if (File.Exists(settingPath))
+                {
+                    // The XDocument round trip to a string means any XML the loader accepts is
+                    // re-serialized before typed deserialization.
+                    XDocument xDocument = XDocument.Load(settingPath); // XMLファイルをXDocumentオブジェクトにロード。
+
+                string retXml = string.Empty;
+
+               retXml =  xDocument.ToString();
+
+               SetXmlData ret = Seriallizer.LoadXmlDataString<SetXmlData>(retXml);
+
+               return ret;
+
+                }
+
+                // Null, both for a missing file and for any load or parse error, so callers cannot
+                // tell the two apart.
+                return null;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+
+        }
+    }
+}

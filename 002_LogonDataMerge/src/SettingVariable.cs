@@ -1,0 +1,60 @@
+using System;
+using System.Windows.Forms;
+
+namespace LogonDataMerge
+{
+    public class SettingVariable
+    {
+        public SettingVariable()
+        {
+         }
+        //CSV出力項目設定
+        static public string savefolder = string.Empty;
+        static public string csvname = string.Empty;
+        static public bool timestampflag = false;
+        static public string keyname = string.Empty;
+
+        #region ○●CSV出力DailyJob追加 ▼▼▼▼▼▼
+        //Daily実行時刻
+        static public string dailytime = "00:00:00";
+        #endregion ○●CSV出力DailyJob追加 ▲▲▲▲▲▲
+
+        #region CSVデータ抽出別パターン対応 ▼▼▼▼▼▼
+
+        //抽出パターン設定
+        static public string mergepattarn = "A";
+
+        #endregion CSVデータ抽出別パターン対応 ▲▲▲▲▲▲
+
+        #region ○●CSV出力リミット停止状態無効化対応 ▼▼▼▼▼▼
+        //CSV出力設定：リミット停止状態：合算対象
+        static public bool includeforcedflag = true;
+
+        static public string Other1 = string.Empty;
+        static public string Other2 = string.Empty;
+        static public bool displaycolumnflag = false;
+        static public bool doublequoteflag = false;
+        static public readonly string outputxml = "OutputSetting.xml";
+        static public readonly string clientxml = "ClientSetting.xml";
+        static public readonly string logfilename = "LogonDataMerge.log";
+        static public readonly string logfilenamebak = "LogonDataMerge.log.bak";
+        static public readonly string licensefilename = "licensefile.txt";
+        static public readonly string setting = Application.StartupPath + "/Setting";
+        static public readonly string csvdata = Application.StartupPath + "/Data";
+        static public readonly string logs = Application.StartupPath + "/Log";
+        static public readonly string license = Application.StartupPath + "/License";
+        static public readonly string mastercountfiles = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\NDS\\License.txt_idoh2oe2ndkldmoi2uhedlnd2nd2nli";
+        static public readonly string usercountfiles = Application.StartupPath + "/Count";
+        static public readonly string csvoutputfolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\NDS\\tmpcsv";
+        //
+        // ※※※　下記は修正不可です。ご注意ください。　※※※
+        //
+        static public readonly int TimeCardReaderID = 1;
+        //Kiccsの暗号化非対応対応
+        static public readonly int Dummy = 999;
+        #endregion ○●CSV出力リミット停止状態無効化対応 ▲▲▲▲▲▲
+
+        static public int csvsaveterm = 365;
+
+    }
+}

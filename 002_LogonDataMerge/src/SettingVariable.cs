@@ -3,6 +3,10 @@ using System.Windows.Forms;
 
 namespace LogonDataMerge
 {
+    /// <summary>
+    /// Process-wide settings, shared as static fields. Paths and names are fixed here, and the xml
+    /// values are loaded in Program.Get.
+    /// </summary>
     public class SettingVariable
     {
         public SettingVariable()
@@ -16,12 +20,18 @@ namespace LogonDataMerge
 
         #region ○●CSV出力DailyJob追加 ▼▼▼▼▼▼
         //Daily実行時刻
+        /// <summary>
+        /// Day boundary read from client.xml. "00:00:00" turns off every rollover adjustment.
+        /// </summary>
         static public string dailytime = "00:00:00";
         #endregion ○●CSV出力DailyJob追加 ▲▲▲▲▲▲
 
         #region CSVデータ抽出別パターン対応 ▼▼▼▼▼▼
 
         //抽出パターン設定
+        /// <summary>
+        /// Selects the merge pattern: A, A2, B, C, D, Z or Z2.
+        /// </summary>
         static public string mergepattarn = "A";
 
         #endregion CSVデータ抽出別パターン対応 ▲▲▲▲▲▲
@@ -30,6 +40,10 @@ namespace LogonDataMerge
         //CSV出力設定：リミット停止状態：合算対象
         static public bool includeforcedflag = true;
 
+        /// <summary>
+        /// Either ComputerName, UserName, AnyKeyword or empty. An empty value leaves its column out
+        /// of the output.
+        /// </summary>
         static public string Other1 = string.Empty;
         static public string Other2 = string.Empty;
         static public bool displaycolumnflag = false;
@@ -42,6 +56,8 @@ namespace LogonDataMerge
         static public readonly string setting = Application.StartupPath + "/Setting";
         static public readonly string csvdata = Application.StartupPath + "/Data";
         static public readonly string logs = Application.StartupPath + "/Log";
+        static public string writepath;
+        static public string log;
         static public readonly string license = Application.StartupPath + "/License";
         static public readonly string mastercountfiles = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\NDS\\License.txt_idoh2oe2ndkldmoi2uhedlnd2nd2nli";
         static public readonly string usercountfiles = Application.StartupPath + "/Count";
@@ -54,6 +70,9 @@ namespace LogonDataMerge
         static public readonly int Dummy = 999;
         #endregion ○●CSV出力リミット停止状態無効化対応 ▲▲▲▲▲▲
 
+        /// <summary>
+        /// Retention in whole days for archived source CSVs.
+        /// </summary>
         static public int csvsaveterm = 365;
 
     }

@@ -100,8 +100,16 @@ namespace LogonLogoff.Tests
         /// </summary>
         static public void Invoke(string method)
         {
-            typeof(SettingVariable).Assembly.GetType("LogonDataMerge.Program")
-                .GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            Call("Program", method);
+        }
+
+        /// <summary>
+        /// バッチの internal なクラスの静的メソッドを呼ぶ
+        /// </summary>
+        static public object Call(string type, string method, params object[] args)
+        {
+            return typeof(SettingVariable).Assembly.GetType("LogonDataMerge." + type)
+                .GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
         }
 
         /// <summary>

@@ -96,6 +96,14 @@ namespace LogonLogoff.Tests
         }
 
         /// <summary>
+        /// Output フォルダの CSV を Shift-JIS で読む
+        /// </summary>
+        static public string[] OutputLines(string name = "out.csv")
+        {
+            return File.ReadAllLines(Path.Combine(Output, name), Encoding.GetEncoding("shift_jis"));
+        }
+
+        /// <summary>
         /// Program の private な静的メソッドを呼ぶ
         /// </summary>
         static public void Invoke(string method)

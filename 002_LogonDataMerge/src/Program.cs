@@ -614,6 +614,10 @@ namespace LogonDataMerge
                                 else
                                 {
                                     logoff = new DateTime(int.Parse(day2[0]), int.Parse(day2[1]), int.Parse(day2[2]), int.Parse(logon5[0]), int.Parse(logon5[1]), int.Parse(logon5[2]));
+                                    // A time before the boundary that was merged in as the raw
+                                    // clock time belongs to the next calendar day as well.
+                                    if (SettingVariable.dailytime != "00:00:00" && logoff.TimeOfDay < DateTime.Parse(SettingVariable.dailytime).TimeOfDay)
+                                    { logoff = logoff.AddDays(1); }
                                 }
 
                                 // For the text column, a reduced time earlier than the boundary
@@ -704,6 +708,10 @@ namespace LogonDataMerge
                                 else
                                 {
                                     logon = new DateTime(int.Parse(day1[0]), int.Parse(day1[1]), int.Parse(day1[2]), int.Parse(logon2[0]), int.Parse(logon2[1]), int.Parse(logon2[2]));                                    
+                                    // A time before the boundary that was merged in as the raw
+                                    // clock time belongs to the next calendar day as well.
+                                    if (SettingVariable.dailytime != "00:00:00" && logon.TimeOfDay < DateTime.Parse(SettingVariable.dailytime).TimeOfDay)
+                                    { logon = logon.AddDays(1); }
                                 }
 
                                 if (SettingVariable.dailytime != "00:00:00")

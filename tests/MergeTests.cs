@@ -17,13 +17,12 @@ namespace LogonLogoff.Tests
             "logoff,2026/12/01 18:30:05,true,PC02,user2,kw2",
         };
 
-        static private string[] Merge(string pattern, bool forced = true)
+        static private void Merge(string pattern, bool forced = true, bool quote = false, bool timestamp = false)
         {
             Batch.Prepare();
-            Batch.WriteSettings(pattern, forced: forced);
+            Batch.WriteSettings(pattern, quote: quote, timestamp: timestamp, forced: forced);
             Batch.AddCsv("PC01_20261201090000.csv", Rows);
             Batch.Invoke("Get");
-            return Batch.OutputLines();
         }
 
         [Theory]
@@ -47,7 +46,9 @@ namespace LogonLogoff.Tests
             "2026/12/01,user2,PC02,,,,,,,,,2026/12/01 09:30,2026/12/01 18:30,,,,,,,,,,,," })]
         public void EachPatternWritesItsLayout(string pattern, string[] expected)
         {
-            Assert.Equal(expected, Merge(pattern));
+            Merge(pattern);
+
+            Assert.Equal(expected, Batch.OutputLines());
         }
 
         [Theory]
@@ -55,35 +56,33 @@ namespace LogonLogoff.Tests
         [InlineData("C", 2)]
         public void IncludeForcedDateFalseDropsTheForcedStamps(string pattern, int lines)
         {
-            var output = Merge(pattern, forced: false);
+            Merge(pattern, forced: false);
 
+            var output = Batch.OutputLines();
             Assert.Equal(lines + 1, output.Length);
             Assert.DoesNotContain(output, line => line.Contains("18:30"));
         }
 
         [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void DayBoundaryCountsANightLogoffInTheWorkingDayInEitherRowOrder(bool logoffFirst)
+        [InlineData("05:00:00", "02:00:00", false, "user1,2026/12/01,09:00:00,26:00:00,17:00:00,0.875,PC01")]
+        [InlineData("05:00:00", "02:00:00", true, "user1,2026/12/01,09:00:00,26:00:00,17:00:00,0.875,PC01")]
+        [InlineData("05:30:00", "04:45:00", false, "user1,2026/12/01,09:00:00,28:45:00,19:45:00,0.968,PC01")]
+        public void DayBoundaryCountsANightLogoffInTheWorkingDayInEitherRowOrder(string threshold, string logoff, bool logoffFirst, string expected)
         {
-            var rows = new[] { "logon,2026/12/01 09:00:00,false,PC01,user1,kw1", "logoff,2026/12/02 02:00:00,false,PC01,user1,kw1" };
+            var rows = new[] { "logon,2026/12/01 09:00:00,false,PC01,user1,kw1", "logoff,2026/12/02 " + logoff + ",false,PC01,user1,kw1" };
             Batch.Prepare();
-            Batch.WriteSettings("B", threshold: "05:00:00");
+            Batch.WriteSettings("B", threshold: threshold);
             Batch.AddCsv("PC01_20261202020000.csv", logoffFirst ? rows.Reverse().ToArray() : rows);
 
             Batch.Invoke("Get");
 
-            Assert.Equal("user1,2026/12/01,09:00:00,26:00:00,17:00:00,0.875,PC01", Batch.OutputLines().Last());
+            Assert.Equal(new[] { expected }, Batch.OutputLines().Skip(1));
         }
 
         [Fact]
         public void DoubleQuoteQuotesEveryField()
         {
-            Batch.Prepare();
-            Batch.WriteSettings("B", quote: true);
-            Batch.AddCsv("PC01_20261201090000.csv", Rows);
-
-            Batch.Invoke("Get");
+            Merge("B", quote: true);
 
             Assert.Equal("\"user1\",\"2026/12/01\",\"09:00:00\",\"18:00:00\",\"09:00:00\",\"0.75\",\"PC01\"", Batch.OutputLines()[1]);
             Assert.All(Batch.OutputLines(), line => Assert.Matches("^\"[^\"]*\"(,\"[^\"]*\")*$", line));
@@ -106,11 +105,7 @@ namespace LogonLogoff.Tests
         [Fact]
         public void TimeStampNamesTheFileByTheRunTime()
         {
-            Batch.Prepare();
-            Batch.WriteSettings("Z", timestamp: true);
-            Batch.AddCsv("PC01_20261201090000.csv", Rows);
-
-            Batch.Invoke("Get");
+            Merge("Z", timestamp: true);
 
             string name = Path.GetFileName(Directory.GetFiles(Batch.Output).Single());
             Assert.Matches(@"^\d{14}_out\.csv$", name);
@@ -120,11 +115,7 @@ namespace LogonLogoff.Tests
         [Fact]
         public void UnknownPatternWritesNothingAndLeavesTheCsvs()
         {
-            Batch.Prepare();
-            Batch.WriteSettings("X");
-            Batch.AddCsv("PC01_20261201090000.csv", Rows);
-
-            Batch.Invoke("Get");
+            Merge("X");
 
             Assert.Empty(Directory.GetFiles(Batch.Output));
             Assert.Single(Directory.GetFiles(Batch.Data));

@@ -2883,16 +2883,16 @@ namespace LogonDataMerge
                                     {
                                         var d = DateTime.Parse(values[1]);
                                         // With a day boundary set, a record is counted as part of
-                                        // the previous working day when each of its hour, minute
-                                        // and second is no more than boundary minus 1 s. With a
-                                        // 05:00:00 boundary, 03:30:10 goes to the previous day and
-                                        // keeps its clock time.
+                                        // the previous working day when its time of day is no
+                                        // later than boundary minus 1 s. With a 05:30:00 boundary,
+                                        // 04:45:10 goes to the previous day and keeps its clock
+                                        // time.
                                         if (SettingVariable.dailytime != "00:00:00")
                                         {
                                             var timestamp = new DateTime(d.Year, d.Month, d.Day, daytime.Hour, daytime.Minute, daytime.Second);
                                             var seccheck = timestamp.AddSeconds(-1);
 
-                                            if (timestamp.Hour >= 0 && (seccheck.Hour >= d.Hour && seccheck.Minute >= d.Minute && seccheck.Second >= d.Second))
+                                            if (timestamp.Hour >= 0 && seccheck.TimeOfDay >= d.TimeOfDay)
                                             {
                                                 d = d.AddDays(-1);
                                             }

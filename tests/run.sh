@@ -5,7 +5,7 @@ cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
 dotnet build 001_GetClientSetting/src/GetClientSetting.csproj
 dotnet build tests/LogonLogoff.Tests.csproj
-bash 001_GetClientSetting/site.sh start
 trap 'bash 001_GetClientSetting/site.sh stop' EXIT
+bash 001_GetClientSetting/site.sh start
 mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" \
     tests/bin/Debug/net48/LogonLogoff.Tests.dll -noappdomain

@@ -14,7 +14,7 @@ namespace LogonLogoff.Tests
             "logon,2026/12/01 09:00:00,false,PC01,user1,kw1",
             "logon,2026/12/01 09:30:00,false,PC02,user2,kw2",
             "logoff,2026/12/01 18:00:00,false,PC01,user1,kw1",
-            "logoff,2026/12/01 18:30:05,true,PC02,user2,kw2",
+            "logoff,2026/12/01 18:30:05,true,PC02,user2,PC02",
         };
 
         static private void Merge(string pattern, bool forced = true, bool quote = false, bool timestamp = false)
@@ -40,7 +40,7 @@ namespace LogonLogoff.Tests
             "2026/12/01,user1,09:00,18:00,PC01", "2026/12/01,user2,09:30,18:30,PC02" })]
         [InlineData("Z", new[] { "LogOnOff,Datetime,Forced,ComputerName,UserName,AnyKeyword",
             "logon,2026/12/01 09:00:00,false,PC01,user1,kw1", "logon,2026/12/01 09:30:00,false,PC02,user2,kw2",
-            "logoff,2026/12/01 18:00:00,false,PC01,user1,kw1", "logoff,2026/12/01 18:30:05,true,PC02,user2,kw2" })]
+            "logoff,2026/12/01 18:00:00,false,PC01,user1,kw1", "logoff,2026/12/01 18:30:05,true,PC02,user2,PC02" })]
         [InlineData("Z2", new[] { "#作業年月日,ユーザーID,ユーザー名,職制コード,職制名,勤務開始時間,勤務終了時間,申請勤務開始時間,申請勤務終了時間,打刻開始時間,打刻終了時間,最初のログオン時間,最終のログオフ時間,無操作時間トータル（分）,警告表示回数（休日）,警告表示回数（出勤打刻）,警告表示回数（退勤打刻）,警告表示回数（通常勤務）,警告表示回数（PC超過申請）,警告表示回数（ネットワーク未接続）,お知らせ表示回数,通信切断回数,ポリシーコード,管理権限コード,更新日,その他1",
             "2026/12/01,user1,PC01,,,,,,,,,2026/12/01 09:00,2026/12/01 18:00,,,,,,,,,,,,",
             "2026/12/01,user2,PC02,,,,,,,,,2026/12/01 09:30,2026/12/01 18:30,,,,,,,,,,,," })]

@@ -1672,6 +1672,7 @@ namespace LogonDataMerge
                                     string keydata = KeyParam(values, SettingVariable.keyname);
 
                                     StringBuilder sbd = new StringBuilder();
+                                    int column = 0;
                                     foreach (string value in values)
                                     {
                                         // Quotes are added around each field as it stands. Quote
@@ -1681,7 +1682,7 @@ namespace LogonDataMerge
                                         else
                                         { sbd.Append(value); }
 
-                                        if (values.LastOrDefault() != value)
+                                        if (++column < values.Length)
                                         { sbd.Append(","); }
                                     }
 

@@ -51,6 +51,18 @@ namespace LogonLogoff.Tests
             Assert.Equal(expected, Batch.OutputLines());
         }
 
+        [Fact]
+        public void AFileNameShorterThanEighteenCharactersIsMergedToo()
+        {
+            Batch.Prepare();
+            Batch.WriteSettings("B");
+            Batch.AddCsv("PC01.csv", Rows);
+
+            Batch.Invoke("Get");
+
+            Assert.Equal(3, Batch.OutputLines().Length);
+        }
+
         [Theory]
         [InlineData("Z", 3)]
         [InlineData("C", 2)]

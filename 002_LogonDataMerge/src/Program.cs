@@ -497,8 +497,6 @@ namespace LogonDataMerge
             { return; }
 
             var fullnamepass = new Dictionary<string, string>();
-            // File names shorter than 18 characters make Substring throw here, and nothing in this
-            // method catches it.
             getCsvFileStamp(files, ref fullnamepass);
 
             var logondaylist = new List<string>();
@@ -2948,13 +2946,13 @@ namespace LogonDataMerge
         /// </summary>
         private static void getCsvFileStamp(System.IO.FileInfo[] files, ref Dictionary<string, string> fullnamepass)
         {
-            // Maps each full path to its file name with the last 18 characters removed. Names must
-            // be at least 18 characters long or Substring throws.
+            // Maps each full path to its file name with the last 18 characters removed. A name of
+            // 18 characters or fewer maps to an empty string.
             foreach (System.IO.FileInfo file in files)
             {
                 // The creation time is read but not used.
                 DateTime filestamp = File.GetCreationTime(file.FullName);
-                int Length = file.Name.Length - 18;
+                int Length = Math.Max(file.Name.Length - 18, 0);
                 string ts = file.Name.Substring(0, Length);
 
                 // Two files with the same full path cannot both be added, so each file appears

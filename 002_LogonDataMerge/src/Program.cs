@@ -339,11 +339,11 @@ namespace LogonDataMerge
             { licenceValues.Add(value, now.ToString()); }
 
             // The steps run in this order: ledger, output CSV, archive the sources, append the
-            // log. CsvOutoutFiles logs its own errors, so the sources are archived whether or not
-            // the output file was written.
+            // log. CsvOutoutFiles logs its own errors, and the sources are archived only when the
+            // output file was written.
             WriteLicenceFile(licenceValues);
-            CsvOutoutFiles(csvtext);
-            DeleteCsvFiles(files);
+            if (CsvOutoutFiles(csvtext))
+            { DeleteCsvFiles(files); }
             WriteLogFiles(csvtext);
         }
 
@@ -478,8 +478,8 @@ namespace LogonDataMerge
             {licenceValues.Add(value, now.ToString()); }
             
             WriteLicenceFile(licenceValues);
-            CsvOutoutFiles(csvtext);
-            DeleteCsvFiles(files);
+            if (CsvOutoutFiles(csvtext))
+            { DeleteCsvFiles(files); }
             WriteLogFiles(csvtext);
         }
 
@@ -885,8 +885,8 @@ namespace LogonDataMerge
             { licenceValues.Add(value, now.ToString()); }
 
             WriteLicenceFile(licenceValues);
-            CsvOutoutFiles(csvtext);
-            DeleteCsvFiles(files);
+            if (CsvOutoutFiles(csvtext))
+            { DeleteCsvFiles(files); }
             WriteLogFiles(csvtext);
         }
 
@@ -1248,8 +1248,8 @@ namespace LogonDataMerge
             { licenceValues.Add(value, now.ToString()); }
 
             WriteLicenceFile(licenceValues);
-            CsvOutoutFiles(csvtext);
-            DeleteCsvFiles(files);
+            if (CsvOutoutFiles(csvtext))
+            { DeleteCsvFiles(files); }
             WriteLogFiles(csvtext);
         }
 
@@ -1614,8 +1614,8 @@ namespace LogonDataMerge
             { licenceValues.Add(value, now.ToString()); }
 
             WriteLicenceFile(licenceValues);
-            CsvOutoutFiles(csvtext);
-            DeleteCsvFiles(files);
+            if (CsvOutoutFiles(csvtext))
+            { DeleteCsvFiles(files); }
             WriteLogFiles(csvtext);
         }
 
@@ -1707,8 +1707,8 @@ namespace LogonDataMerge
             { licenceValues.Add(value, now.ToString()); }
 
             WriteLicenceFile(licenceValues);
-            CsvOutoutFiles(csvtext);
-            DeleteCsvFiles(files);
+            if (CsvOutoutFiles(csvtext))
+            { DeleteCsvFiles(files); }
             WriteLogFiles(csvtext);
         }
 
@@ -2142,8 +2142,8 @@ namespace LogonDataMerge
             { licenceValues.Add(value, now.ToString()); }
 
             WriteLicenceFile(licenceValues);
-            CsvOutoutFiles(csvtext);
-            DeleteCsvFiles(files);
+            if (CsvOutoutFiles(csvtext))
+            { DeleteCsvFiles(files); }
             WriteLogFiles(csvtext);
         }
 
@@ -2174,7 +2174,8 @@ namespace LogonDataMerge
         /// CSVを書き出す
         /// </summary>
         /// <param name="inputcsvtext">書き出すCSVの元データ</param>
-        private static void CsvOutoutFiles(StringBuilder inputcsvtext)
+        /// <returns>書き出せたときtrue</returns>
+        private static bool CsvOutoutFiles(StringBuilder inputcsvtext)
         {
             // With TimeStamp on, every run writes a new file named yyyyMMddHHmmss_<name>, and a
             // same-second rerun overwrites it. Otherwise rows are appended to one fixed file.
@@ -2191,7 +2192,7 @@ namespace LogonDataMerge
                         sw.Write(inputcsvtext);
                     }
                 }
-                catch (Exception exp) { K_Logger.Write(exp.Message); }
+                catch (Exception exp) { K_Logger.Write(exp.Message); return false; }
             }
             else
             {
@@ -2202,8 +2203,9 @@ namespace LogonDataMerge
                         sw.Write(inputcsvtext);
                     }
                 }
-                catch (Exception exp) { K_Logger.Write(exp.Message); }
+                catch (Exception exp) { K_Logger.Write(exp.Message); return false; }
             }
+            return true;
         }
 
         /// <summary>

@@ -62,7 +62,7 @@ namespace LogonLogoff.Tests
         }
 
         [Fact]
-        public void UploadCsvSavesTheFileUnderTheCsvNoAndTheTime()
+        public void UploadCsvSavesAMultipartFileUnderTheCsvNoAndTheTimeAndRefusesAnyOtherBody()
         {
             string data = Path.Combine(Site.Root, "Data");
             byte[] csv = Encoding.GetEncoding("shift_jis").GetBytes("event,timestamp\r\nlogon,2026/12/01 09:00:00\r\n");
@@ -76,6 +76,9 @@ namespace LogonLogoff.Tests
                 Assert.Equal(HttpStatusCode.OK, Upload("", csv));
                 string timed = Directory.GetFiles(data).Single(f => f != saved);
                 Assert.Matches(@"^(\d{14})_\1\.csv$", Path.GetFileName(timed));
+
+                var plain = new StringContent("logon,2026/12/01 09:00:00");
+                Assert.Equal(HttpStatusCode.UnsupportedMediaType, Site.Client.PostAsync("api/UploadCSV", plain).Result.StatusCode);
             }
             finally
             {

@@ -67,11 +67,17 @@ namespace GetClientSetting.Controllers
 
                 }
             }
+            catch (HttpResponseException)
+            {
+                // The 415 above reaches the caller as it is.
+                throw;
+            }
             catch (Exception e)
             {
-                // Errors, including the 415 above, are swallowed here, so the caller always
-                // receives 200 OK.
+                // A failed read or move is answered with 500, so the caller knows that nothing
+                // was stored.
                 Console.WriteLine(e.Message);
+                return InternalServerError();
             }
 
             return Ok();

@@ -4,6 +4,7 @@ using System.Web.Http;
 using System.Web;
 using System.Xml;
 using System.IO;
+using System.Text.RegularExpressions;
 
 namespace GetClientSetting.Controllers
 {
@@ -44,9 +45,9 @@ namespace GetClientSetting.Controllers
                     if (File.Exists(installPath))
                     {
                         var reqUri = HttpContext.Current.Request.Url.GetComponents(UriComponents.Scheme | UriComponents.Host | UriComponents.Port | UriComponents.Path, UriFormat.UriEscaped);
-                        // Strips the route segment so the remaining path is the application base
-                        // the installer path is resolved against.
-                        reqUri = reqUri.Replace("api/MacLatestVer","");
+                        // Strips the route segment, in any letter case, so the remaining path is the
+                        // application base the installer path is resolved against.
+                        reqUri = Regex.Replace(reqUri, "api/MacLatestVer", "", RegexOptions.IgnoreCase);
 
 
                         // The base must end with '/' for the relative path to append rather than

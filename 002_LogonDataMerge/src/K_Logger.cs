@@ -59,7 +59,7 @@ namespace LogonDataMerge
         /// パスファイルは今の所オープン時に作る
         /// 本関数呼び出し後に、LOG関数を呼び出すとログを記録します
         /// </summary>
-        /// <param bame="name">ファイル名に付加する名前</param>
+        /// <param name="name">ファイル名に付加する名前</param>
         /// <return></return>
         public static void Open(String name)
         {
@@ -86,8 +86,8 @@ namespace LogonDataMerge
         /// 文字列のフォーマット指定に対応したログを書き込み
         /// 現在呼び出し元関数名を書く
         /// </summary>
-        /// <param bame="format">フォーマット付文字列</param>
-        /// <param bame="args">引数</param>
+        /// <param name="format">フォーマット付文字列</param>
+        /// <param name="args">引数</param>
         /// <return></return>
         public static void Write(String format, params object[] args)
         {
@@ -98,7 +98,7 @@ namespace LogonDataMerge
         /// 通常ログを書き込み
         /// 現在呼び出し元関数名を書く
         /// </summary>
-        /// <param bame="log">ログ</param>
+        /// <param name="log">ログ</param>
         /// <return></return>
         public static void Write(String log)
         {
@@ -109,7 +109,7 @@ namespace LogonDataMerge
         /// 操作ログを書き込み
         /// 現在呼び出し元関数名を書く
         /// </summary>
-        /// <param bame="log">ログ</param>
+        /// <param name="log">ログ</param>
         /// <return></return>
         public static void WriteOperation(String log)
         {
@@ -123,7 +123,7 @@ namespace LogonDataMerge
         /// 性能測定開始用ログを書き込み
         /// 現在呼び出し元関数名を書く
         /// </summary>
-        /// <param bame="log">ログ</param>
+        /// <param name="log">ログ</param>
         /// <return></return>
         public static void PerfStartWrite(String log)
         {
@@ -147,7 +147,7 @@ namespace LogonDataMerge
         /// 呼び出し元関数名を付加し、指定されたパスに書く
         /// 1M以上のログファイルを作成する場合は、バックアップ(前回ログと差し替え)する
         /// </summary>
-        /// <param bame="log">ログ</param>
+        /// <param name="log">ログ</param>
         /// <return></return>
         private static void innerWrite(String log)
         {

@@ -40,8 +40,8 @@ namespace LogonDataMerge
         /// </summary>
         private static void Get()
         {
-            // Reads outputsetting.xml, then client.xml, and dispatches on MergePattern. A failure
-            // in the first file stops the run; a failure in the second does not.
+            // Reads OutputSetting.xml, then ClientSetting.xml, and dispatches on MergePattern. A
+            // failure in the first file stops the run; a failure in the second does not.
             var xmlDocument = new XmlDocument();
 
             //設定ファイルの展開
@@ -55,7 +55,7 @@ namespace LogonDataMerge
                 // the last one win.
                 foreach (XmlNode nodeA in xmlDocument.SelectNodes("Setting"))
                 {
-                    //outputsetting.xml
+                    //OutputSetting.xml
                     SettingVariable.savefolder = nodeA.SelectSingleNode("OutputPath").InnerText;
                     SettingVariable.csvname = nodeA.SelectSingleNode("OutputFilename").InnerText;
                     // Only the exact lowercase text "true" turns a flag on; "True" or "1" leave it
@@ -101,11 +101,11 @@ namespace LogonDataMerge
             }
             catch (Exception exp) { K_Logger.Write(exp.Message); return; }
 
-            //client.xmlの展開
+            //ClientSetting.xmlの展開
             try
             {
-                // A fresh document is used so that nothing from outputsetting.xml carries over
-                // into the client.xml read.
+                // A fresh document is used so that nothing from OutputSetting.xml carries over
+                // into the ClientSetting.xml read.
                 xmlDocument = null;
                 xmlDocument = new XmlDocument();
                 xmlDocument.Load(SettingVariable.setting + @"/" + SettingVariable.clientxml);

@@ -21,7 +21,8 @@ namespace LogonDataMerge
         #region ○●CSV出力DailyJob追加 ▼▼▼▼▼▼
         //Daily実行時刻
         /// <summary>
-        /// Day boundary read from client.xml. "00:00:00" turns off every rollover adjustment.
+        /// Day boundary read from ClientSetting.xml. "00:00:00" turns off every rollover
+        /// adjustment.
         /// </summary>
         static public string dailytime = "00:00:00";
         #endregion ○●CSV出力DailyJob追加 ▲▲▲▲▲▲

@@ -18,16 +18,12 @@ namespace LogonDataMerge
         static public bool timestampflag = false;
         static public string keyname = string.Empty;
 
-        #region ○●CSV出力DailyJob追加 ▼▼▼▼▼▼
         //Daily実行時刻
         /// <summary>
         /// Day boundary read from ClientSetting.xml. "00:00:00" turns off every rollover
         /// adjustment.
         /// </summary>
         static public string dailytime = "00:00:00";
-        #endregion ○●CSV出力DailyJob追加 ▲▲▲▲▲▲
-
-        #region CSVデータ抽出別パターン対応 ▼▼▼▼▼▼
 
         //抽出パターン設定
         /// <summary>
@@ -35,9 +31,6 @@ namespace LogonDataMerge
         /// </summary>
         static public string mergepattarn = "A";
 
-        #endregion CSVデータ抽出別パターン対応 ▲▲▲▲▲▲
-
-        #region ○●CSV出力リミット停止状態無効化対応 ▼▼▼▼▼▼
         //CSV出力設定：リミット停止状態：合算対象
         static public bool includeforcedflag = true;
 
@@ -69,7 +62,6 @@ namespace LogonDataMerge
         static public readonly int TimeCardReaderID = 1;
         //Kiccsの暗号化非対応対応
         static public readonly int Dummy = 999;
-        #endregion ○●CSV出力リミット停止状態無効化対応 ▲▲▲▲▲▲
 
         /// <summary>
         /// Retention in whole days for archived source CSVs.

@@ -10,7 +10,7 @@ namespace GetClientSetting.Controllers
     public class GetClientSettingController : ApiController
     {
         [HttpGet]
-        public SetXmlData ReadCsv()
+        public SetXmlData ReadClientSetting()
         {
             try { 
             // 取得するパスを適宜指定
@@ -21,13 +21,7 @@ namespace GetClientSetting.Controllers
                     // re-serialized before typed deserialization.
                     XDocument xDocument = XDocument.Load(settingPath); // XMLファイルをXDocumentオブジェクトにロード。
 
-                string retXml = string.Empty;
-
-               retXml =  xDocument.ToString();
-
-               SetXmlData ret = Seriallizer.LoadXmlDataString<SetXmlData>(retXml);
-
-               return ret;
+                    return Serializer.LoadXmlDataString<SetXmlData>(xDocument.ToString());
 
                 }
 

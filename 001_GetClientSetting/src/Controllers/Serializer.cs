@@ -51,21 +51,19 @@ namespace GetClientSetting.Controllers
     /// <summary>
     /// シリアライザ・デシリアライザ
     /// </summary>
-    public class Seriallizer
+    public class Serializer
     {
         /// <summary>
         /// Xml文字列をXmlDataクラスにデシリアライズします
         /// </summary>
-        public static Xml LoadXmlDataString<Xml>(string xmltext) where Xml : class
+        public static T LoadXmlDataString<T>(string xmltext) where T : class
         {
-            // The type parameter named Xml hides nothing from System.Xml here; it is just the
-            // target type.
-            var serializer = new XmlSerializer(typeof(Xml));
+            var serializer = new XmlSerializer(typeof(T));
 
             var stringReader = new StringReader(xmltext);
             // Throws InvalidOperationException on malformed or mismatched XML; callers must catch
             // it.
-            var xml = (Xml)serializer.Deserialize(stringReader);
+            var xml = (T)serializer.Deserialize(stringReader);
             stringReader.Close();
 
             return xml;

@@ -590,10 +590,9 @@ namespace LogonDataMerge
 
                             }
 
-                            // Despite its name, logoff holds the LogOnTime column as a DateTime.
-                            // It stays MinValue when there is no logon, and that value is tested
-                            // below.
-                            var logoff = DateTime.MinValue;
+                            // logon holds the LogOnTime column as a DateTime. It stays MinValue
+                            // when there is no logon, and that value is tested below.
+                            var logon = DateTime.MinValue;
                             string[] logon5 = values2[2].ToString().Split(':');
                             string[] day2 = values2[1].ToString().Split('/');
                             if (values2[2] == string.Empty)
@@ -606,16 +605,16 @@ namespace LogonDataMerge
                                 {
                                     int num = int.Parse(logon5[0]) - 24;
                                     logon5[0] = num.ToString();
-                                    logoff = new DateTime(int.Parse(day2[0]), int.Parse(day2[1]), int.Parse(day2[2]), int.Parse(logon5[0]), int.Parse(logon5[1]), int.Parse(logon5[2]));
-                                    logoff = logoff.AddDays(1);
+                                    logon = new DateTime(int.Parse(day2[0]), int.Parse(day2[1]), int.Parse(day2[2]), int.Parse(logon5[0]), int.Parse(logon5[1]), int.Parse(logon5[2]));
+                                    logon = logon.AddDays(1);
                                 }
                                 else
                                 {
-                                    logoff = new DateTime(int.Parse(day2[0]), int.Parse(day2[1]), int.Parse(day2[2]), int.Parse(logon5[0]), int.Parse(logon5[1]), int.Parse(logon5[2]));
+                                    logon = new DateTime(int.Parse(day2[0]), int.Parse(day2[1]), int.Parse(day2[2]), int.Parse(logon5[0]), int.Parse(logon5[1]), int.Parse(logon5[2]));
                                     // A time before the boundary that was merged in as the raw
                                     // clock time belongs to the next calendar day as well.
-                                    if (SettingVariable.dailytime != "00:00:00" && logoff.TimeOfDay < DateTime.Parse(SettingVariable.dailytime).TimeOfDay)
-                                    { logoff = logoff.AddDays(1); }
+                                    if (SettingVariable.dailytime != "00:00:00" && logon.TimeOfDay < DateTime.Parse(SettingVariable.dailytime).TimeOfDay)
+                                    { logon = logon.AddDays(1); }
                                 }
 
                                 // For the text column, a reduced time earlier than the boundary
@@ -647,10 +646,10 @@ namespace LogonDataMerge
                             {
                                 if (values1[1] == values2[1] && values2[3] != string.Empty)
                                 {                                    
-                                    string[] logon3 = values2[3].ToString().Split(':');
-                                    string[] logon4 = values1[3].ToString().Split(':');
-                                    int s3 = int.Parse(logon3[0]) * 60 * 60 + int.Parse(logon3[1]) * 60 + int.Parse(logon3[2]);
-                                    int s4 = int.Parse(logon4[0]) * 60 * 60 + int.Parse(logon4[1]) * 60 + int.Parse(logon4[2]);
+                                    string[] logoff3 = values2[3].ToString().Split(':');
+                                    string[] logoff4 = values1[3].ToString().Split(':');
+                                    int s3 = int.Parse(logoff3[0]) * 60 * 60 + int.Parse(logoff3[1]) * 60 + int.Parse(logoff3[2]);
+                                    int s4 = int.Parse(logoff4[0]) * 60 * 60 + int.Parse(logoff4[1]) * 60 + int.Parse(logoff4[2]);
 
                                     if (SettingVariable.dailytime != "00:00:00")
                                     {
@@ -685,50 +684,50 @@ namespace LogonDataMerge
                                 }
                             }
 
-                            // Here logon holds the LogOffTime column as a DateTime and stays
-                            // MinValue when there is none. It is built the same way as the logon
-                            // value above.
-                            var logon = DateTime.MinValue;
+                            // logoff holds the LogOffTime column as a DateTime and stays MinValue
+                            // when there is none. It is built the same way as the logon value
+                            // above.
+                            var logoff = DateTime.MinValue;
                             string[] day1 = values2[1].ToString().Split('/');
-                            string[] logon2 = values2[3].ToString().Split(':');
+                            string[] logoff2 = values2[3].ToString().Split(':');
                             if (values2[3] == string.Empty)
                             { f = f  + ',' ?? ""; }
 
                             else
                             {
-                                if (int.Parse(logon2[0]) >= 24)
+                                if (int.Parse(logoff2[0]) >= 24)
                                 {
-                                    int num = int.Parse(logon2[0]) - 24;
-                                    logon2[0] = num.ToString();
-                                    logon = new DateTime(int.Parse(day1[0]), int.Parse(day1[1]), int.Parse(day1[2]), int.Parse(logon2[0]), int.Parse(logon2[1]), int.Parse(logon2[2]));
-                                    logon = logon.AddDays(1);
+                                    int num = int.Parse(logoff2[0]) - 24;
+                                    logoff2[0] = num.ToString();
+                                    logoff = new DateTime(int.Parse(day1[0]), int.Parse(day1[1]), int.Parse(day1[2]), int.Parse(logoff2[0]), int.Parse(logoff2[1]), int.Parse(logoff2[2]));
+                                    logoff = logoff.AddDays(1);
                                 }
                                 else
                                 {
-                                    logon = new DateTime(int.Parse(day1[0]), int.Parse(day1[1]), int.Parse(day1[2]), int.Parse(logon2[0]), int.Parse(logon2[1]), int.Parse(logon2[2]));                                    
+                                    logoff = new DateTime(int.Parse(day1[0]), int.Parse(day1[1]), int.Parse(day1[2]), int.Parse(logoff2[0]), int.Parse(logoff2[1]), int.Parse(logoff2[2]));                                    
                                     // A time before the boundary that was merged in as the raw
                                     // clock time belongs to the next calendar day as well.
-                                    if (SettingVariable.dailytime != "00:00:00" && logon.TimeOfDay < DateTime.Parse(SettingVariable.dailytime).TimeOfDay)
-                                    { logon = logon.AddDays(1); }
+                                    if (SettingVariable.dailytime != "00:00:00" && logoff.TimeOfDay < DateTime.Parse(SettingVariable.dailytime).TimeOfDay)
+                                    { logoff = logoff.AddDays(1); }
                                 }
 
                                 if (SettingVariable.dailytime != "00:00:00")
                                 {
                                     var time1 = DateTime.Parse(SettingVariable.dailytime);
-                                    var time2 = DateTime.Parse(logon2[0] + ":" + logon2[1] + ":" + logon2[2]);
+                                    var time2 = DateTime.Parse(logoff2[0] + ":" + logoff2[1] + ":" + logoff2[2]);
                                     if (time1 > time2)
                                     {
-                                        var hour = 24 + int.Parse(logon2[0]);
-                                        f = f + ',' + hour + ":" + logon2[1] + ":" + logon2[2];
+                                        var hour = 24 + int.Parse(logoff2[0]);
+                                        f = f + ',' + hour + ":" + logoff2[1] + ":" + logoff2[2];
                                     }
                                     else
                                     {
-                                        f = f + ',' + logon2[0] + ":" + logon2[1] + ":" + logon2[2];
+                                        f = f + ',' + logoff2[0] + ":" + logoff2[1] + ":" + logoff2[2];
                                     }
                                 }
                                 else
                                 {
-                                    f = f + ',' + logon2[0] + ":" + logon2[1] + ":" + logon2[2];
+                                    f = f + ',' + logoff2[0] + ":" + logoff2[1] + ":" + logoff2[2];
                                 }
                                 
                             }
@@ -738,12 +737,12 @@ namespace LogonDataMerge
                             // The difference is only produced when both times exist. It is the
                             // LogOffTime column minus the LogOnTime column. The custom format has
                             // no day or sign part, so a span of 25 h prints as "01:00:00".
-                            if (DateTime.MinValue != logon && DateTime.MinValue != logoff)
-                            { timeDiv = (logon - logoff).ToString(@"hh\:mm\:ss"); }
+                            if (DateTime.MinValue != logoff && DateTime.MinValue != logon)
+                            { timeDiv = (logoff - logon).ToString(@"hh\:mm\:ss"); }
                             // The serial is taken from the LogOffTime value alone. See
                             // SerialOutput.
-                            if(DateTime.MinValue != logon)
-                            { serial = SerialOutput(logon); }
+                            if(DateTime.MinValue != logoff)
+                            { serial = SerialOutput(logoff); }
 
                             // The entry is always written back with all 8 fields, so the Split on
                             // the next update lines up by index.
@@ -974,9 +973,9 @@ namespace LogonDataMerge
                                 }
                             }
 
-                            // logoff starts at Today but is overwritten in every branch that reads
-                            // it. As in pattern B, it holds the LogOnTime column.
-                            var logoff = DateTime.Today;
+                            // logon starts at Today but is overwritten in every branch that reads
+                            // it.
+                            var logon = DateTime.Today;
                             if (values2[2] == string.Empty)
                             { f = f  + ',' + ',' ?? ""; }
                             else
@@ -987,12 +986,12 @@ namespace LogonDataMerge
                                 {
                                     int num = int.Parse(logon5[0]) - 24;
                                     logon5[0] = num.ToString();
-                                    logoff = new DateTime(int.Parse(day2[0]), int.Parse(day2[1]), int.Parse(day2[2]), int.Parse(logon5[0]), int.Parse(logon5[1]), int.Parse(logon5[2]));
-                                    logoff = logoff.AddDays(1);
+                                    logon = new DateTime(int.Parse(day2[0]), int.Parse(day2[1]), int.Parse(day2[2]), int.Parse(logon5[0]), int.Parse(logon5[1]), int.Parse(logon5[2]));
+                                    logon = logon.AddDays(1);
                                 }
                                 else
                                 {
-                                    logoff = new DateTime(int.Parse(day2[0]), int.Parse(day2[1]), int.Parse(day2[2]), int.Parse(logon5[0]), int.Parse(logon5[1]), int.Parse(logon5[2]));
+                                    logon = new DateTime(int.Parse(day2[0]), int.Parse(day2[1]), int.Parse(day2[2]), int.Parse(logon5[0]), int.Parse(logon5[1]), int.Parse(logon5[2]));
                                 }
 
                                 if (SettingVariable.dailytime != "00:00:00")
@@ -1014,7 +1013,7 @@ namespace LogonDataMerge
                                     // Without a boundary, the date comes from ToShortDateString
                                     // and so follows the current culture's short date format.
                                     // TimeOfDay prints hh:mm:ss.
-                                    f = f + ',' + logoff.ToShortDateString() + ',' + logoff.TimeOfDay;
+                                    f = f + ',' + logon.ToShortDateString() + ',' + logon.TimeOfDay;
                                 }
                             }
 
@@ -1024,10 +1023,10 @@ namespace LogonDataMerge
                                 // not the logon date.
                                 if (values1[1] == values2[3])
                                 {
-                                    string[] logon3 = values2[4].ToString().Split(':');
-                                    string[] logon4 = values1[3].ToString().Split(':');
-                                    int s3 = int.Parse(logon3[0]) * 60 * 60 + int.Parse(logon3[1]) * 60 + int.Parse(logon3[2]);
-                                    int s4 = int.Parse(logon4[0]) * 60 * 60 + int.Parse(logon4[1]) * 60 + int.Parse(logon4[2]);
+                                    string[] logoff3 = values2[4].ToString().Split(':');
+                                    string[] logoff4 = values1[3].ToString().Split(':');
+                                    int s3 = int.Parse(logoff3[0]) * 60 * 60 + int.Parse(logoff3[1]) * 60 + int.Parse(logoff3[2]);
+                                    int s4 = int.Parse(logoff4[0]) * 60 * 60 + int.Parse(logoff4[1]) * 60 + int.Parse(logoff4[2]);
 
                                     if (SettingVariable.dailytime != "00:00:00")
                                     {
@@ -1067,38 +1066,38 @@ namespace LogonDataMerge
                             { f = f  + ',' + ',' ?? ""; }
                             else
                             {
-                                var logon = DateTime.MinValue;
+                                var logoff = DateTime.MinValue;
                                 string[] day1 = values2[3].ToString().Split('/');
-                                string[] logon2 = values2[4].ToString().Split(':');
-                                if (int.Parse(logon2[0]) >= 24)
+                                string[] logoff2 = values2[4].ToString().Split(':');
+                                if (int.Parse(logoff2[0]) >= 24)
                                 {
-                                    int num = int.Parse(logon2[0]) - 24;
-                                    logon2[0] = num.ToString();
-                                    logon = new DateTime(int.Parse(day1[0]), int.Parse(day1[1]), int.Parse(day1[2]), int.Parse(logon2[0]), int.Parse(logon2[1]), int.Parse(logon2[2]));
-                                    logon = logon.AddDays(1);
+                                    int num = int.Parse(logoff2[0]) - 24;
+                                    logoff2[0] = num.ToString();
+                                    logoff = new DateTime(int.Parse(day1[0]), int.Parse(day1[1]), int.Parse(day1[2]), int.Parse(logoff2[0]), int.Parse(logoff2[1]), int.Parse(logoff2[2]));
+                                    logoff = logoff.AddDays(1);
                                 }
                                 else
                                 {
-                                    logon = new DateTime(int.Parse(day1[0]), int.Parse(day1[1]), int.Parse(day1[2]), int.Parse(logon2[0]), int.Parse(logon2[1]), int.Parse(logon2[2]));
+                                    logoff = new DateTime(int.Parse(day1[0]), int.Parse(day1[1]), int.Parse(day1[2]), int.Parse(logoff2[0]), int.Parse(logoff2[1]), int.Parse(logoff2[2]));
                                 }
 
                                 if (SettingVariable.dailytime != "00:00:00")
                                 {
                                     var time1 = DateTime.Parse(SettingVariable.dailytime);
-                                    var time2 = DateTime.Parse(logon2[0] + ":" + logon2[1] + ":" + logon2[2]);
+                                    var time2 = DateTime.Parse(logoff2[0] + ":" + logoff2[1] + ":" + logoff2[2]);
                                     if (time1 > time2)
                                     {
-                                        var hour = 24 + int.Parse(logon2[0]);
-                                        f = f + ',' + day1[0] + "/" + day1[1] + "/" + day1[2]  + ',' + hour + ":" + logon2[1] + ":" + logon2[2];
+                                        var hour = 24 + int.Parse(logoff2[0]);
+                                        f = f + ',' + day1[0] + "/" + day1[1] + "/" + day1[2]  + ',' + hour + ":" + logoff2[1] + ":" + logoff2[2];
                                     }
                                     else
                                     {
-                                        f = f + ',' + day1[0] + "/" + day1[1] + "/" + day1[2]  + ',' + logon2[0] + ":" + logon2[1] + ":" + logon2[2];
+                                        f = f + ',' + day1[0] + "/" + day1[1] + "/" + day1[2]  + ',' + logoff2[0] + ":" + logoff2[1] + ":" + logoff2[2];
                                     }
                                 }
                                 else
                                 {
-                                    f = f + ',' + day1[0] + "/" + day1[1] + "/" + day1[2]  + ',' + logon2[0] + ":" + logon2[1] + ":" + logon2[2];
+                                    f = f + ',' + day1[0] + "/" + day1[1] + "/" + day1[2]  + ',' + logoff2[0] + ":" + logoff2[1] + ":" + logoff2[2];
                                 }
                             }
 
@@ -1338,7 +1337,7 @@ namespace LogonDataMerge
 
                             // These DateTimes are built only to check the hour conversion. Pattern
                             // D does not print a difference or a serial.
-                            var logoff = DateTime.MinValue;
+                            var logon = DateTime.MinValue;
                             string[] logon5 = values2[2].ToString().Split(':');
                             string[] day2 = values2[1].ToString().Split('/');
                             if (values2[2] == string.Empty)
@@ -1349,12 +1348,12 @@ namespace LogonDataMerge
                                 {
                                     int num = int.Parse(logon5[0]) - 24;
                                     logon5[0] = num.ToString();
-                                    logoff = new DateTime(int.Parse(day2[0]), int.Parse(day2[1]), int.Parse(day2[2]), int.Parse(logon5[0]), int.Parse(logon5[1]), int.Parse(logon5[2]));
-                                    logoff = logoff.AddDays(1);
+                                    logon = new DateTime(int.Parse(day2[0]), int.Parse(day2[1]), int.Parse(day2[2]), int.Parse(logon5[0]), int.Parse(logon5[1]), int.Parse(logon5[2]));
+                                    logon = logon.AddDays(1);
                                 }
                                 else
                                 {
-                                    logoff = new DateTime(int.Parse(day2[0]), int.Parse(day2[1]), int.Parse(day2[2]), int.Parse(logon5[0]), int.Parse(logon5[1]), int.Parse(logon5[2]));
+                                    logon = new DateTime(int.Parse(day2[0]), int.Parse(day2[1]), int.Parse(day2[2]), int.Parse(logon5[0]), int.Parse(logon5[1]), int.Parse(logon5[2]));
                                 }
 
                                 if (SettingVariable.dailytime != "00:00:00")
@@ -1382,10 +1381,10 @@ namespace LogonDataMerge
                             {
                                 if (values1[1] == values2[1] && values2[3] != string.Empty)
                                 {
-                                    string[] logon3 = values2[3].ToString().Split(':');
-                                    string[] logon4 = values1[3].ToString().Split(':');
-                                    int s3 = int.Parse(logon3[0]) * 60 * 60 + int.Parse(logon3[1]) * 60 + int.Parse(logon3[2]);
-                                    int s4 = int.Parse(logon4[0]) * 60 * 60 + int.Parse(logon4[1]) * 60 + int.Parse(logon4[2]);
+                                    string[] logoff3 = values2[3].ToString().Split(':');
+                                    string[] logoff4 = values1[3].ToString().Split(':');
+                                    int s3 = int.Parse(logoff3[0]) * 60 * 60 + int.Parse(logoff3[1]) * 60 + int.Parse(logoff3[2]);
+                                    int s4 = int.Parse(logoff4[0]) * 60 * 60 + int.Parse(logoff4[1]) * 60 + int.Parse(logoff4[2]);
 
                                     if (SettingVariable.dailytime != "00:00:00")
                                     {
@@ -1416,43 +1415,43 @@ namespace LogonDataMerge
                                 }
                             }
 
-                            var logon = DateTime.MinValue;
+                            var logoff = DateTime.MinValue;
                             string[] day1 = values2[1].ToString().Split('/');
-                            string[] logon2 = values2[3].ToString().Split(':');
+                            string[] logoff2 = values2[3].ToString().Split(':');
                             if (values2[3] == string.Empty)
                             { f = f + ',' ?? ""; }
 
                             else
                             {
-                                if (int.Parse(logon2[0]) >= 24)
+                                if (int.Parse(logoff2[0]) >= 24)
                                 {
-                                    int num = int.Parse(logon2[0]) - 24;
-                                    logon2[0] = num.ToString();
-                                    logon = new DateTime(int.Parse(day1[0]), int.Parse(day1[1]), int.Parse(day1[2]), int.Parse(logon2[0]), int.Parse(logon2[1]), int.Parse(logon2[2]));
-                                    logon = logon.AddDays(1);
+                                    int num = int.Parse(logoff2[0]) - 24;
+                                    logoff2[0] = num.ToString();
+                                    logoff = new DateTime(int.Parse(day1[0]), int.Parse(day1[1]), int.Parse(day1[2]), int.Parse(logoff2[0]), int.Parse(logoff2[1]), int.Parse(logoff2[2]));
+                                    logoff = logoff.AddDays(1);
                                 }
                                 else
                                 {
-                                    logon = new DateTime(int.Parse(day1[0]), int.Parse(day1[1]), int.Parse(day1[2]), int.Parse(logon2[0]), int.Parse(logon2[1]), int.Parse(logon2[2]));
+                                    logoff = new DateTime(int.Parse(day1[0]), int.Parse(day1[1]), int.Parse(day1[2]), int.Parse(logoff2[0]), int.Parse(logoff2[1]), int.Parse(logoff2[2]));
                                 }
 
                                 if (SettingVariable.dailytime != "00:00:00")
                                 {
                                     var time1 = DateTime.Parse(SettingVariable.dailytime);
-                                    var time2 = DateTime.Parse(logon2[0] + ":" + logon2[1] + ":" + logon2[2]);
+                                    var time2 = DateTime.Parse(logoff2[0] + ":" + logoff2[1] + ":" + logoff2[2]);
                                     if (time1 > time2)
                                     {
-                                        var hour = 24 + int.Parse(logon2[0]);
-                                        f = f + ',' + hour + ":" + logon2[1] + ":" + logon2[2];
+                                        var hour = 24 + int.Parse(logoff2[0]);
+                                        f = f + ',' + hour + ":" + logoff2[1] + ":" + logoff2[2];
                                     }
                                     else
                                     {
-                                        f = f + ',' + logon2[0] + ":" + logon2[1] + ":" + logon2[2];
+                                        f = f + ',' + logoff2[0] + ":" + logoff2[1] + ":" + logoff2[2];
                                     }
                                 }
                                 else
                                 {
-                                    f = f + ',' + logon2[0] + ":" + logon2[1] + ":" + logon2[2];
+                                    f = f + ',' + logoff2[0] + ":" + logoff2[1] + ":" + logoff2[2];
                                 }
 
                             }
@@ -1795,7 +1794,7 @@ namespace LogonDataMerge
                                 }
                             }
 
-                            var logoff = DateTime.Today;
+                            var logon = DateTime.Today;
                             if (values2[2] == string.Empty)
                             { f = f + ',' + ',' ?? ""; }
                             else
@@ -1806,12 +1805,12 @@ namespace LogonDataMerge
                                 {
                                     int num = int.Parse(logon5[0]) - 24;
                                     logon5[0] = num.ToString();
-                                    logoff = new DateTime(int.Parse(day2[0]), int.Parse(day2[1]), int.Parse(day2[2]), int.Parse(logon5[0]), int.Parse(logon5[1]), int.Parse(logon5[2]));
-                                    logoff = logoff.AddDays(1);
+                                    logon = new DateTime(int.Parse(day2[0]), int.Parse(day2[1]), int.Parse(day2[2]), int.Parse(logon5[0]), int.Parse(logon5[1]), int.Parse(logon5[2]));
+                                    logon = logon.AddDays(1);
                                 }
                                 else
                                 {
-                                    logoff = new DateTime(int.Parse(day2[0]), int.Parse(day2[1]), int.Parse(day2[2]), int.Parse(logon5[0]), int.Parse(logon5[1]), int.Parse(logon5[2]));
+                                    logon = new DateTime(int.Parse(day2[0]), int.Parse(day2[1]), int.Parse(day2[2]), int.Parse(logon5[0]), int.Parse(logon5[1]), int.Parse(logon5[2]));
                                 }
 
                                 
@@ -1831,7 +1830,7 @@ namespace LogonDataMerge
                                 }
                                 else
                                 {
-                                    f = f + ',' + logoff.ToShortDateString() + ',' + logoff.TimeOfDay;
+                                    f = f + ',' + logon.ToShortDateString() + ',' + logon.TimeOfDay;
                                 }
                             }
 
@@ -1839,10 +1838,10 @@ namespace LogonDataMerge
                             {
                                 if (values1[1] == values2[3])
                                 {
-                                    string[] logon3 = values2[4].ToString().Split(':');
-                                    string[] logon4 = values1[3].ToString().Split(':');
-                                    int s3 = int.Parse(logon3[0]) * 60 * 60 + int.Parse(logon3[1]) * 60 + int.Parse(logon3[2]);
-                                    int s4 = int.Parse(logon4[0]) * 60 * 60 + int.Parse(logon4[1]) * 60 + int.Parse(logon4[2]);
+                                    string[] logoff3 = values2[4].ToString().Split(':');
+                                    string[] logoff4 = values1[3].ToString().Split(':');
+                                    int s3 = int.Parse(logoff3[0]) * 60 * 60 + int.Parse(logoff3[1]) * 60 + int.Parse(logoff3[2]);
+                                    int s4 = int.Parse(logoff4[0]) * 60 * 60 + int.Parse(logoff4[1]) * 60 + int.Parse(logoff4[2]);
 
                                     if (SettingVariable.dailytime != "00:00:00")
                                     {
@@ -1878,38 +1877,38 @@ namespace LogonDataMerge
                             { f = f  + ',' + ',' ?? ""; }
                             else
                             {
-                                var logon = DateTime.MinValue;
+                                var logoff = DateTime.MinValue;
                                 string[] day1 = values2[3].ToString().Split('/');
-                                string[] logon2 = values2[4].ToString().Split(':');
-                                if (int.Parse(logon2[0]) >= 24)
+                                string[] logoff2 = values2[4].ToString().Split(':');
+                                if (int.Parse(logoff2[0]) >= 24)
                                 {
-                                    int num = int.Parse(logon2[0]) - 24;
-                                    logon2[0] = num.ToString();
-                                    logon = new DateTime(int.Parse(day1[0]), int.Parse(day1[1]), int.Parse(day1[2]), int.Parse(logon2[0]), int.Parse(logon2[1]), int.Parse(logon2[2]));
-                                    logon = logon.AddDays(1);
+                                    int num = int.Parse(logoff2[0]) - 24;
+                                    logoff2[0] = num.ToString();
+                                    logoff = new DateTime(int.Parse(day1[0]), int.Parse(day1[1]), int.Parse(day1[2]), int.Parse(logoff2[0]), int.Parse(logoff2[1]), int.Parse(logoff2[2]));
+                                    logoff = logoff.AddDays(1);
                                 }
                                 else
                                 {
-                                    logon = new DateTime(int.Parse(day1[0]), int.Parse(day1[1]), int.Parse(day1[2]), int.Parse(logon2[0]), int.Parse(logon2[1]), int.Parse(logon2[2]));
+                                    logoff = new DateTime(int.Parse(day1[0]), int.Parse(day1[1]), int.Parse(day1[2]), int.Parse(logoff2[0]), int.Parse(logoff2[1]), int.Parse(logoff2[2]));
                                 }
                                 
                                 if (SettingVariable.dailytime != "00:00:00")
                                 {
                                     var time1 = DateTime.Parse(SettingVariable.dailytime);
-                                    var time2 = DateTime.Parse(logon2[0] + ":" + logon2[1] + ":" + logon2[2]);
+                                    var time2 = DateTime.Parse(logoff2[0] + ":" + logoff2[1] + ":" + logoff2[2]);
                                     if (time1 > time2)
                                     {
-                                        var hour = 24 + int.Parse(logon2[0]);
-                                        f = f + ',' + day1[0] + "/" + day1[1] + "/" + day1[2] + ',' + hour + ":" + logon2[1] + ":" + logon2[2];
+                                        var hour = 24 + int.Parse(logoff2[0]);
+                                        f = f + ',' + day1[0] + "/" + day1[1] + "/" + day1[2] + ',' + hour + ":" + logoff2[1] + ":" + logoff2[2];
                                     }
                                     else
                                     {
-                                        f = f + ',' + day1[0] + "/" + day1[1] + "/" + day1[2] + ',' + logon2[0] + ":" + logon2[1] + ":" + logon2[2];
+                                        f = f + ',' + day1[0] + "/" + day1[1] + "/" + day1[2] + ',' + logoff2[0] + ":" + logoff2[1] + ":" + logoff2[2];
                                     }
                                 }
                                 else
                                 {
-                                    f = f + ',' + day1[0] + "/" + day1[1] + "/" + day1[2] + ',' + logon2[0] + ":" + logon2[1] + ":" + logon2[2];
+                                    f = f + ',' + day1[0] + "/" + day1[1] + "/" + day1[2] + ',' + logoff2[0] + ":" + logoff2[1] + ":" + logoff2[2];
                                 }
                             }
 

@@ -499,8 +499,8 @@ namespace LogonDataMerge
             var fullnamepass = new Dictionary<string, string>();
             getCsvFileStamp(files, ref fullnamepass);
 
+            var logondata    = new List<string>();
             var logondaylist = new List<string>();
-            var values       = new List<string>();
                         
             var csvtext      = new StringBuilder();
             // The header is added before the merge, matching the B layout: key, Date, LogOnTime,
@@ -509,11 +509,11 @@ namespace LogonDataMerge
 
             // getCsvData fills the first list with one day string per timestamped record and the
             // third with "key,day,logon,logoff,other1,other2" rows.
-            getCsvData(ref values, ref fullnamepass, ref logondaylist);
+            getCsvData(ref logondaylist, ref fullnamepass, ref logondata);
 
             // Days are "yyyy/MM/dd", so the string sort is chronological. Distinct gives one pass
             // per day.
-            var logondaytime = values.Distinct().OrderBy(s => s);
+            var logondaytime = logondaylist.Distinct().OrderBy(s => s);
 
             // mergedDict holds one entry per key for the current day only. It is emptied after
             // each day has been written.
@@ -523,7 +523,7 @@ namespace LogonDataMerge
             // Every day rescans every row. The cost is days × rows.
             foreach (string lot in logondaytime)
             {
-                foreach (string line in logondaylist)
+                foreach (string line in logondata)
                 {
                     var values1 = line.Split(',');
                     // Only rows whose working day equals the current pass are merged.
@@ -904,23 +904,23 @@ namespace LogonDataMerge
             var fullnamepass = new Dictionary<string, string>();
             getCsvFileStamp(files, ref fullnamepass);
 
+            var logondata = new List<string>();
             var logondaylist = new List<string>();
-            var values = new List<string>();
             
             var csvtext = new StringBuilder();
             checkColumnLine(csvtext, "C");
 
             // getCsvData fills the lists the same way as for pattern B.
-            getCsvData(ref values, ref fullnamepass, ref logondaylist);
+            getCsvData(ref logondaylist, ref fullnamepass, ref logondata);
 
-            var logondaytime = values.Distinct().OrderBy(s => s);
+            var logondaytime = logondaylist.Distinct().OrderBy(s => s);
 
             var mergedList = new List<string>();
             var mergedDict = new Dictionary<string, string>();
             
             foreach (string lot in logondaytime)
             {
-                foreach (string line in logondaylist)
+                foreach (string line in logondata)
                 {
                     var values1 = line.Split(',');
                     if (lot == values1[1])
@@ -1267,23 +1267,23 @@ namespace LogonDataMerge
             var fullnamepass = new Dictionary<string, string>();
             getCsvFileStamp(files, ref fullnamepass);
 
+            var logondata = new List<string>();
             var logondaylist = new List<string>();
-            var values = new List<string>();
             
             var csvtext = new StringBuilder();
             checkColumnLine(csvtext, "D");
 
             // getCsvData fills the lists the same way as for pattern B.
-            getCsvData(ref values, ref fullnamepass, ref logondaylist);
+            getCsvData(ref logondaylist, ref fullnamepass, ref logondata);
 
-            var logondaytime = values.Distinct().OrderBy(s => s);
+            var logondaytime = logondaylist.Distinct().OrderBy(s => s);
 
             var mergedList = new List<string>();
             var mergedDict = new Dictionary<string, string>();
 
             foreach (string lot in logondaytime)
             {
-                foreach (string line in logondaylist)
+                foreach (string line in logondata)
                 {
                     var values1 = line.Split(',');
                     if (lot == values1[1])
@@ -1726,23 +1726,23 @@ namespace LogonDataMerge
             var fullnamepass = new Dictionary<string, string>();
             getCsvFileStamp(files, ref fullnamepass);
 
+            var logondata = new List<string>();
             var logondaylist = new List<string>();
-            var values = new List<string>();
 
             var csvtext = new StringBuilder();
             checkColumnLine(csvtext, "Z2");
 
             // getCsvData fills the lists the same way as for pattern B.
-            getCsvData(ref values, ref fullnamepass, ref logondaylist);
+            getCsvData(ref logondaylist, ref fullnamepass, ref logondata);
 
-            var logondaytime = values.Distinct().OrderBy(s => s);
+            var logondaytime = logondaylist.Distinct().OrderBy(s => s);
 
             var mergedList = new List<string>();
             var mergedDict = new Dictionary<string, string>();
 
             foreach (string lot in logondaytime)
             {
-                foreach (string line in logondaylist)
+                foreach (string line in logondata)
                 {
                     var values1 = line.Split(',');
                     if (lot == values1[1])
@@ -2833,7 +2833,7 @@ namespace LogonDataMerge
         /// <summary>
         /// CSVの中身を取得
         /// </summary>
-        private static void getCsvData(ref List<string> logondaylist, ref Dictionary<string, string> fullnamepass, ref List<string> ts)
+        private static void getCsvData(ref List<string> logondaylist, ref Dictionary<string, string> fullnamepass, ref List<string> logondata)
         {
             string _itemdata = string.Empty;
             // dailytime must parse as a time of day even when it is "00:00:00". If it cannot be
@@ -2925,7 +2925,7 @@ namespace LogonDataMerge
 
                                         // Any other event keeps the previous value of _itemdata,
                                         // and that row is then added again.
-                                        ts.Add(_itemdata);
+                                        logondata.Add(_itemdata);
                                     }
                                     else
                                     {

@@ -106,7 +106,6 @@ namespace LogonDataMerge
             {
                 // A fresh document is used so that nothing from OutputSetting.xml carries over
                 // into the ClientSetting.xml read.
-                xmlDocument = null;
                 xmlDocument = new XmlDocument();
                 xmlDocument.Load(SettingVariable.setting + @"/" + SettingVariable.clientxml);
                 // dailytime is taken from the first grandchild of the root, but only when that
@@ -203,8 +202,7 @@ namespace LogonDataMerge
 
 
                                     // Forced stamps (column 2 is "true") are dropped unless
-                                    // IncludeForcedDate is on. The continue skips the line reset
-                                    // below, which has no effect.
+                                    // IncludeForcedDate is on.
                                     if (!SettingVariable.includeforcedflag && values[2] == "true")
                                     {
                                         K_Logger.Write(file.Name + "ファイルの" + rowCount + "行目のデータは強制打刻なのでスキップしました。");
@@ -311,7 +309,6 @@ namespace LogonDataMerge
                                         mergedCheck.Add(keydata);
                                     }
                                 }
-                                line = string.Empty;
                             }
                         }
                     }
@@ -451,7 +448,6 @@ namespace LogonDataMerge
                                         mergedCheck.Add(keydata);
                                     }
                                 }
-                                line = string.Empty;
                             }
                         }
                     }
@@ -596,7 +592,7 @@ namespace LogonDataMerge
                             string[] logon5 = values2[2].ToString().Split(':');
                             string[] day2 = values2[1].ToString().Split('/');
                             if (values2[2] == string.Empty)
-                            { f = f  + ',' ?? ""; }
+                            { f = f + ','; }
                             else
                             {
                                 // An hour of 24 or more is stored rollover: "26:30:00" on day D is
@@ -691,7 +687,7 @@ namespace LogonDataMerge
                             string[] day1 = values2[1].ToString().Split('/');
                             string[] logoff2 = values2[3].ToString().Split(':');
                             if (values2[3] == string.Empty)
-                            { f = f  + ',' ?? ""; }
+                            { f = f + ','; }
 
                             else
                             {
@@ -977,7 +973,7 @@ namespace LogonDataMerge
                             // it.
                             var logon = DateTime.Today;
                             if (values2[2] == string.Empty)
-                            { f = f  + ',' + ',' ?? ""; }
+                            { f = f + ',' + ','; }
                             else
                             {
                                 string[] logon5 = values2[2].ToString().Split(':');
@@ -1063,7 +1059,7 @@ namespace LogonDataMerge
                             // Both the logoff date and time fields are left empty when there is no
                             // logoff.
                             if (values2[4] == string.Empty)
-                            { f = f  + ',' + ',' ?? ""; }
+                            { f = f + ',' + ','; }
                             else
                             {
                                 var logoff = DateTime.MinValue;
@@ -1341,7 +1337,7 @@ namespace LogonDataMerge
                             string[] logon5 = values2[2].ToString().Split(':');
                             string[] day2 = values2[1].ToString().Split('/');
                             if (values2[2] == string.Empty)
-                            { f = f + ',' ?? ""; }
+                            { f = f + ','; }
                             else
                             {
                                 if (int.Parse(logon5[0]) >= 24)
@@ -1419,7 +1415,7 @@ namespace LogonDataMerge
                             string[] day1 = values2[1].ToString().Split('/');
                             string[] logoff2 = values2[3].ToString().Split(':');
                             if (values2[3] == string.Empty)
-                            { f = f + ',' ?? ""; }
+                            { f = f + ','; }
 
                             else
                             {
@@ -1690,7 +1686,6 @@ namespace LogonDataMerge
                                     // including an empty one.
                                     mergedCheck.Add(keydata);
                                 }
-                                line = string.Empty;
                             }
                         }
                     }
@@ -1796,7 +1791,7 @@ namespace LogonDataMerge
 
                             var logon = DateTime.Today;
                             if (values2[2] == string.Empty)
-                            { f = f + ',' + ',' ?? ""; }
+                            { f = f + ',' + ','; }
                             else
                             {
                                 string[] logon5 = values2[2].ToString().Split(':');
@@ -1874,7 +1869,7 @@ namespace LogonDataMerge
                             }
 
                             if (values2[4] == string.Empty)
-                            { f = f  + ',' + ',' ?? ""; }
+                            { f = f + ',' + ','; }
                             else
                             {
                                 var logoff = DateTime.MinValue;
@@ -2814,16 +2809,14 @@ namespace LogonDataMerge
                 // that adds the header.
                 if (System.IO.File.Exists(SettingVariable.savefolder + @"/" + SettingVariable.csvname) == false)
                 {
-                    string columntext = string.Empty;
-                    columntext = ColumnPattarn(mtype);
+                    string columntext = ColumnPattarn(mtype);
                     inputcsvtext.Append(columntext + Environment.NewLine);
                 }
                 else
                 {
                     if (SettingVariable.timestampflag)
                     {
-                        string columntext = string.Empty;
-                        columntext = ColumnPattarn(mtype);
+                        string columntext = ColumnPattarn(mtype);
                         inputcsvtext.Append(columntext + Environment.NewLine);
                     }
                 }
@@ -2933,7 +2926,6 @@ namespace LogonDataMerge
                                         K_Logger.Write("ファイル名:" + filename + "内の" + rowCount + "行目のデータの取り込みができませんでした。");
                                     }
                                 }
-                                line = string.Empty;
                             }
                         }
                     }
@@ -2951,8 +2943,6 @@ namespace LogonDataMerge
             // 18 characters or fewer maps to an empty string.
             foreach (System.IO.FileInfo file in files)
             {
-                // The creation time is read but not used.
-                DateTime filestamp = File.GetCreationTime(file.FullName);
                 int Length = Math.Max(file.Name.Length - 18, 0);
                 string ts = file.Name.Substring(0, Length);
 
@@ -2971,10 +2961,7 @@ namespace LogonDataMerge
         {
             // Returns the time of day as a fraction of a day measured from the boundary, truncated
             // to 3 decimals and printed in the current culture.
-            var t3 = string.Empty;
-            var dayTiem = 0.0;
-
-            dayTiem = logoff.ToOADate() % 1.0d;
+            var dayTiem = logoff.ToOADate() % 1.0d;
             if (SettingVariable.dailytime != "00:00:00")
             {
                 var time1 = DateTime.Parse(SettingVariable.dailytime);

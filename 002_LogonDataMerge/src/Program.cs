@@ -540,8 +540,8 @@ namespace LogonDataMerge
                             {
                                 if (values1[1] == values2[1] && values2[2] != string.Empty)
                                 {
-                                    string[] logon1 = values2[2].ToString().Split(':');
-                                    string[] logon6 = values1[2].ToString().Split(':');
+                                    string[] logon1 = values2[2].Split(':');
+                                    string[] logon6 = values1[2].Split(':');
                                     // h:m:s is turned into seconds. The hour may already be 24 or
                                     // more from the day-rollover form, e.g. "26:00:00" gives
                                     // 93600.
@@ -555,7 +555,7 @@ namespace LogonDataMerge
                                     if (SettingVariable.dailytime != "00:00:00")
                                     {
                                         var time1 = DateTime.Parse(SettingVariable.dailytime);
-                                        var time2 = DateTime.Parse(values1[2].ToString());
+                                        var time2 = DateTime.Parse(values1[2]);
                                         if(time1 > time2)
                                         {
                                             s2 += 86400;
@@ -589,8 +589,8 @@ namespace LogonDataMerge
                             // logon holds the LogOnTime column as a DateTime. It stays MinValue
                             // when there is no logon, and that value is tested below.
                             var logon = DateTime.MinValue;
-                            string[] logon5 = values2[2].ToString().Split(':');
-                            string[] day2 = values2[1].ToString().Split('/');
+                            string[] logon5 = values2[2].Split(':');
+                            string[] day2 = values2[1].Split('/');
                             if (values2[2] == string.Empty)
                             { f = f + ','; }
                             else
@@ -642,15 +642,15 @@ namespace LogonDataMerge
                             {
                                 if (values1[1] == values2[1] && values2[3] != string.Empty)
                                 {                                    
-                                    string[] logoff3 = values2[3].ToString().Split(':');
-                                    string[] logoff4 = values1[3].ToString().Split(':');
+                                    string[] logoff3 = values2[3].Split(':');
+                                    string[] logoff4 = values1[3].Split(':');
                                     int s3 = int.Parse(logoff3[0]) * 60 * 60 + int.Parse(logoff3[1]) * 60 + int.Parse(logoff3[2]);
                                     int s4 = int.Parse(logoff4[0]) * 60 * 60 + int.Parse(logoff4[1]) * 60 + int.Parse(logoff4[2]);
 
                                     if (SettingVariable.dailytime != "00:00:00")
                                     {
                                         var time1 = DateTime.Parse(SettingVariable.dailytime);
-                                        var time2 = DateTime.Parse(values1[3].ToString());
+                                        var time2 = DateTime.Parse(values1[3]);
                                         if (time1 > time2)
                                         {
                                             // This is the same boundary shift as for the logon, so
@@ -684,8 +684,8 @@ namespace LogonDataMerge
                             // when there is none. It is built the same way as the logon value
                             // above.
                             var logoff = DateTime.MinValue;
-                            string[] day1 = values2[1].ToString().Split('/');
-                            string[] logoff2 = values2[3].ToString().Split(':');
+                            string[] day1 = values2[1].Split('/');
+                            string[] logoff2 = values2[3].Split(':');
                             if (values2[3] == string.Empty)
                             { f = f + ','; }
 
@@ -760,7 +760,7 @@ namespace LogonDataMerge
                                 // Which of the two is present decides which slot gets filled.
                                 if(values1[2] == string.Empty && values1[3] != string.Empty)
                                 {
-                                    string[] p = values1[3].ToString().Split(':');
+                                    string[] p = values1[3].Split(':');
                                     var daily = DateTime.Parse(values1[3]);
                                     var serial = SerialOutput(daily);
                                     
@@ -778,7 +778,7 @@ namespace LogonDataMerge
                                 }
                                 else if(values1[2] != string.Empty && values1[3] == string.Empty)
                                 {
-                                    string[] p = values1[2].ToString().Split(':');
+                                    string[] p = values1[2].Split(':');
                                     var daily = DateTime.Parse(values1[2]);
 
                                     if(ptime > daily)
@@ -934,15 +934,15 @@ namespace LogonDataMerge
                                 // rollover seconds are the same as in pattern B.
                                 if (values1[1] == values2[1])
                                 {
-                                    string[] logon1 = values2[2].ToString().Split(':');
-                                    string[] logon2 = values1[2].ToString().Split(':');
+                                    string[] logon1 = values2[2].Split(':');
+                                    string[] logon2 = values1[2].Split(':');
                                     int s1          = int.Parse(logon1[0]) * 60 * 60 + int.Parse(logon1[1]) * 60 + int.Parse(logon1[2]);
                                     int s2          = int.Parse(logon2[0]) * 60 * 60 + int.Parse(logon2[1]) * 60 + int.Parse(logon2[2]);
 
                                     if (SettingVariable.dailytime != "00:00:00")
                                     {
                                         var time1 = DateTime.Parse(SettingVariable.dailytime);
-                                        var time2 = DateTime.Parse(values1[2].ToString());
+                                        var time2 = DateTime.Parse(values1[2]);
                                         if (time1 > time2)
                                         {
                                             s2 += 86400;
@@ -976,8 +976,8 @@ namespace LogonDataMerge
                             { f = f + ',' + ','; }
                             else
                             {
-                                string[] logon5 = values2[2].ToString().Split(':');
-                                string[] day2 = values2[1].ToString().Split('/');
+                                string[] logon5 = values2[2].Split(':');
+                                string[] day2 = values2[1].Split('/');
                                 if (int.Parse(logon5[0]) >= 24)
                                 {
                                     int num = int.Parse(logon5[0]) - 24;
@@ -1019,15 +1019,15 @@ namespace LogonDataMerge
                                 // not the logon date.
                                 if (values1[1] == values2[3])
                                 {
-                                    string[] logoff3 = values2[4].ToString().Split(':');
-                                    string[] logoff4 = values1[3].ToString().Split(':');
+                                    string[] logoff3 = values2[4].Split(':');
+                                    string[] logoff4 = values1[3].Split(':');
                                     int s3 = int.Parse(logoff3[0]) * 60 * 60 + int.Parse(logoff3[1]) * 60 + int.Parse(logoff3[2]);
                                     int s4 = int.Parse(logoff4[0]) * 60 * 60 + int.Parse(logoff4[1]) * 60 + int.Parse(logoff4[2]);
 
                                     if (SettingVariable.dailytime != "00:00:00")
                                     {
                                         var time1 = DateTime.Parse(SettingVariable.dailytime);
-                                        var time2 = DateTime.Parse(values1[3].ToString());
+                                        var time2 = DateTime.Parse(values1[3]);
                                         if (time1 > time2)
                                         {
                                             s4 += 86400;
@@ -1063,8 +1063,8 @@ namespace LogonDataMerge
                             else
                             {
                                 var logoff = DateTime.MinValue;
-                                string[] day1 = values2[3].ToString().Split('/');
-                                string[] logoff2 = values2[4].ToString().Split(':');
+                                string[] day1 = values2[3].Split('/');
+                                string[] logoff2 = values2[4].Split(':');
                                 if (int.Parse(logoff2[0]) >= 24)
                                 {
                                     int num = int.Parse(logoff2[0]) - 24;
@@ -1109,7 +1109,7 @@ namespace LogonDataMerge
                                 var itime = DateTime.Parse(SettingVariable.dailytime);
                                 if (values1[2] == string.Empty && values1[3] != string.Empty)
                                 {
-                                    string[] i = values1[3].ToString().Split(':');
+                                    string[] i = values1[3].Split(':');
                                     var daily = DateTime.Parse(values1[3]);
 
                                     if(itime > daily)
@@ -1126,7 +1126,7 @@ namespace LogonDataMerge
                                 }
                                 else if (values1[2] != string.Empty && values1[3] == string.Empty)
                                 {
-                                    string[] i = values1[2].ToString().Split(':');
+                                    string[] i = values1[2].Split(':');
                                     var daily = DateTime.Parse(values1[2]);
 
                                     if (itime > daily)
@@ -1175,7 +1175,7 @@ namespace LogonDataMerge
                     {
                         if (p[4] != string.Empty)
                         {
-                            string[] stime = p[4].ToString().Split(':');
+                            string[] stime = p[4].Split(':');
                             if (int.Parse(stime[0]) >= 24)
                             {
                                 var date = DateTime.Parse(p[3]);
@@ -1188,7 +1188,7 @@ namespace LogonDataMerge
                         // parsed.
                         if (p[1] != string.Empty)
                         {
-                            string[] ltime = p[2].ToString().Split(':');
+                            string[] ltime = p[2].Split(':');
                             if (int.Parse(ltime[0]) >= 24)
                             {
                                 var date = DateTime.Parse(p[1]);
@@ -1295,15 +1295,15 @@ namespace LogonDataMerge
                             {
                                 if (values1[1] == values2[1] && values2[2] != string.Empty)
                                 {
-                                    string[] logon1 = values2[2].ToString().Split(':');
-                                    string[] logon6 = values1[2].ToString().Split(':');
+                                    string[] logon1 = values2[2].Split(':');
+                                    string[] logon6 = values1[2].Split(':');
                                     int s1 = int.Parse(logon1[0]) * 60 * 60 + int.Parse(logon1[1]) * 60 + int.Parse(logon1[2]);
                                     int s2 = int.Parse(logon6[0]) * 60 * 60 + int.Parse(logon6[1]) * 60 + int.Parse(logon6[2]);
 
                                     if (SettingVariable.dailytime != "00:00:00")
                                     {
                                         var time1 = DateTime.Parse(SettingVariable.dailytime);
-                                        var time2 = DateTime.Parse(values1[2].ToString());
+                                        var time2 = DateTime.Parse(values1[2]);
                                         if (time1 > time2)
                                         {
                                             s2 += 86400;
@@ -1334,8 +1334,8 @@ namespace LogonDataMerge
                             // These DateTimes are built only to check the hour conversion. Pattern
                             // D does not print a difference or a serial.
                             var logon = DateTime.MinValue;
-                            string[] logon5 = values2[2].ToString().Split(':');
-                            string[] day2 = values2[1].ToString().Split('/');
+                            string[] logon5 = values2[2].Split(':');
+                            string[] day2 = values2[1].Split('/');
                             if (values2[2] == string.Empty)
                             { f = f + ','; }
                             else
@@ -1377,15 +1377,15 @@ namespace LogonDataMerge
                             {
                                 if (values1[1] == values2[1] && values2[3] != string.Empty)
                                 {
-                                    string[] logoff3 = values2[3].ToString().Split(':');
-                                    string[] logoff4 = values1[3].ToString().Split(':');
+                                    string[] logoff3 = values2[3].Split(':');
+                                    string[] logoff4 = values1[3].Split(':');
                                     int s3 = int.Parse(logoff3[0]) * 60 * 60 + int.Parse(logoff3[1]) * 60 + int.Parse(logoff3[2]);
                                     int s4 = int.Parse(logoff4[0]) * 60 * 60 + int.Parse(logoff4[1]) * 60 + int.Parse(logoff4[2]);
 
                                     if (SettingVariable.dailytime != "00:00:00")
                                     {
                                         var time1 = DateTime.Parse(SettingVariable.dailytime);
-                                        var time2 = DateTime.Parse(values1[3].ToString());
+                                        var time2 = DateTime.Parse(values1[3]);
                                         if (time1 > time2)
                                         {
                                             s4 += 86400;
@@ -1412,8 +1412,8 @@ namespace LogonDataMerge
                             }
 
                             var logoff = DateTime.MinValue;
-                            string[] day1 = values2[1].ToString().Split('/');
-                            string[] logoff2 = values2[3].ToString().Split(':');
+                            string[] day1 = values2[1].Split('/');
+                            string[] logoff2 = values2[3].Split(':');
                             if (values2[3] == string.Empty)
                             { f = f + ','; }
 
@@ -1464,7 +1464,7 @@ namespace LogonDataMerge
                                 var dtime = DateTime.Parse(SettingVariable.dailytime);
                                 if (values1[2] == string.Empty && values1[3] != string.Empty)
                                 {
-                                    string[] d = values1[3].ToString().Split(':');
+                                    string[] d = values1[3].Split(':');
                                     var daily = DateTime.Parse(values1[3]);
 
                                     if(dtime > daily)
@@ -1482,7 +1482,7 @@ namespace LogonDataMerge
                                 }
                                 else if (values1[2] != string.Empty && values1[3] == string.Empty)
                                 {
-                                    string[] d = values1[2].ToString().Split(':');
+                                    string[] d = values1[2].Split(':');
                                     var daily = DateTime.Parse(values1[2]);
 
                                     if (dtime > daily)
@@ -1754,15 +1754,15 @@ namespace LogonDataMerge
                             {
                                 if (values1[1] == values2[1])
                                 {
-                                    string[] logon1 = values2[2].ToString().Split(':');
-                                    string[] logon2 = values1[2].ToString().Split(':');
+                                    string[] logon1 = values2[2].Split(':');
+                                    string[] logon2 = values1[2].Split(':');
                                     int s1          = int.Parse(logon1[0]) * 60 * 60 + int.Parse(logon1[1]) * 60 + int.Parse(logon1[2]);
                                     int s2          = int.Parse(logon2[0]) * 60 * 60 + int.Parse(logon2[1]) * 60 + int.Parse(logon2[2]);
 
                                     if (SettingVariable.dailytime != "00:00:00")
                                     {
                                         var time1 = DateTime.Parse(SettingVariable.dailytime);
-                                        var time2 = DateTime.Parse(values1[2].ToString());
+                                        var time2 = DateTime.Parse(values1[2]);
                                         if (time1 > time2)
                                         {
                                             s2 += 86400;
@@ -1794,8 +1794,8 @@ namespace LogonDataMerge
                             { f = f + ',' + ','; }
                             else
                             {
-                                string[] logon5 = values2[2].ToString().Split(':');
-                                string[] day2 = values2[1].ToString().Split('/');
+                                string[] logon5 = values2[2].Split(':');
+                                string[] day2 = values2[1].Split('/');
                                 if (int.Parse(logon5[0]) >= 24)
                                 {
                                     int num = int.Parse(logon5[0]) - 24;
@@ -1833,15 +1833,15 @@ namespace LogonDataMerge
                             {
                                 if (values1[1] == values2[3])
                                 {
-                                    string[] logoff3 = values2[4].ToString().Split(':');
-                                    string[] logoff4 = values1[3].ToString().Split(':');
+                                    string[] logoff3 = values2[4].Split(':');
+                                    string[] logoff4 = values1[3].Split(':');
                                     int s3 = int.Parse(logoff3[0]) * 60 * 60 + int.Parse(logoff3[1]) * 60 + int.Parse(logoff3[2]);
                                     int s4 = int.Parse(logoff4[0]) * 60 * 60 + int.Parse(logoff4[1]) * 60 + int.Parse(logoff4[2]);
 
                                     if (SettingVariable.dailytime != "00:00:00")
                                     {
                                         var time1 = DateTime.Parse(SettingVariable.dailytime);
-                                        var time2 = DateTime.Parse(values1[3].ToString());
+                                        var time2 = DateTime.Parse(values1[3]);
                                         if (time1 > time2)
                                         {
                                             s4 += 86400;
@@ -1873,8 +1873,8 @@ namespace LogonDataMerge
                             else
                             {
                                 var logoff = DateTime.MinValue;
-                                string[] day1 = values2[3].ToString().Split('/');
-                                string[] logoff2 = values2[4].ToString().Split(':');
+                                string[] day1 = values2[3].Split('/');
+                                string[] logoff2 = values2[4].Split(':');
                                 if (int.Parse(logoff2[0]) >= 24)
                                 {
                                     int num = int.Parse(logoff2[0]) - 24;
@@ -1919,7 +1919,7 @@ namespace LogonDataMerge
 
                                 if (values1[2] == string.Empty && values1[3] != string.Empty)
                                 {
-                                    string[] d = values1[3].ToString().Split(':');
+                                    string[] d = values1[3].Split(':');
                                     var daily = DateTime.Parse(values1[3]);
 
                                     if(dtime > daily)
@@ -1934,7 +1934,7 @@ namespace LogonDataMerge
                                 }
                                 else if (values1[2] != string.Empty && values1[3] == string.Empty)
                                 {
-                                    string[] d = values1[2].ToString().Split(':');
+                                    string[] d = values1[2].Split(':');
                                     var daily = DateTime.Parse(values1[2]);
 
                                     if (dtime > daily)
@@ -1985,7 +1985,7 @@ namespace LogonDataMerge
                         bool flag2 = false;
                         if (p[4] != string.Empty)
                         {
-                            string[] stime = p[4].ToString().Split(':');
+                            string[] stime = p[4].Split(':');
                             if (int.Parse(stime[0]) >= 24)
                             {
                                 var date = DateTime.Parse(p[3]);
@@ -1997,7 +1997,7 @@ namespace LogonDataMerge
                         }
                         if (p[2] != string.Empty)
                         {
-                            string[] ltime = p[2].ToString().Split(':');
+                            string[] ltime = p[2].Split(':');
                             if (int.Parse(ltime[0]) >= 24)
                             {
                                 var date = DateTime.Parse(p[1]);

@@ -76,7 +76,7 @@ namespace LogonDataMerge
                     // KeyColumn chooses which input column (ComputerName, UserName or AnyKeyword)
                     // becomes the per-employee key. See KeyParam.
                     SettingVariable.keyname = nodeA.SelectSingleNode("Format/KeyColumn").InnerText;
-                    SettingVariable.mergepattarn = nodeA.SelectSingleNode("Format/MergePattern").InnerText;
+                    SettingVariable.mergepattern = nodeA.SelectSingleNode("Format/MergePattern").InnerText;
 
                     SettingVariable.Other1 = nodeA.SelectSingleNode("Format/OtherColumn/Other1").InnerText;
                     SettingVariable.Other2 = nodeA.SelectSingleNode("Format/OtherColumn/Other2").InnerText;
@@ -122,28 +122,28 @@ namespace LogonDataMerge
 
             // Only these pattern names do anything. An unknown or empty MergePattern falls
             // through, writes nothing and leaves the source files in place.
-            switch(SettingVariable.mergepattarn)
+            switch(SettingVariable.mergepattern)
             {
                 case "A":
-                    MergePattarnA();
+                    MergePatternA();
                     break;
                 case "A2":
-                    MergePattarnA2();
+                    MergePatternA2();
                     break;
                 case "B":
-                    MergePattarnB();
+                    MergePatternB();
                     break;
                 case "C":
-                    MergePattarnC();
+                    MergePatternC();
                     break;
                 case "D":
-                    MergePattarnD();
+                    MergePatternD();
                     break;
                 case "Z":
-                    MergePattarnZ();
+                    MergePatternZ();
                     break;
                 case "Z2":
-                    MergePattarnZ2();
+                    MergePatternZ2();
                     break;
                 default:
                     break;
@@ -153,7 +153,7 @@ namespace LogonDataMerge
         /// <summary>
         /// パターンA（出力フォーマット１，ファイルとして出力）
         /// </summary>
-        private static void MergePattarnA()
+        private static void MergePatternA()
         {
             // Pattern A: one output row per logon, logoff, sleepon or sleepoff event, with no
             // merging. checkFileInfo has already sorted the files by descending name for this
@@ -336,10 +336,10 @@ namespace LogonDataMerge
             { licenceValues.Add(value, now.ToString()); }
 
             // The steps run in this order: ledger, output CSV, archive the sources, append the
-            // log. CsvOutoutFiles logs its own errors, and the sources are archived only when the
+            // log. CsvOutputFiles logs its own errors, and the sources are archived only when the
             // output file was written.
             WriteLicenceFile(licenceValues);
-            if (CsvOutoutFiles(csvtext))
+            if (CsvOutputFiles(csvtext))
             { DeleteCsvFiles(files); }
             WriteLogFiles(csvtext);
         }
@@ -347,7 +347,7 @@ namespace LogonDataMerge
         /// <summary>
         /// パターンA2（出力フォーマット１，ファイルとして出力）
         /// </summary>
-        private static void MergePattarnA2()
+        private static void MergePatternA2()
         {
             // Pattern A2 is like A but keeps the raw event name and seconds, and does not pad the
             // key. Files are sorted by ascending name here.
@@ -474,7 +474,7 @@ namespace LogonDataMerge
             {licenceValues.Add(value, now.ToString()); }
             
             WriteLicenceFile(licenceValues);
-            if (CsvOutoutFiles(csvtext))
+            if (CsvOutputFiles(csvtext))
             { DeleteCsvFiles(files); }
             WriteLogFiles(csvtext);
         }
@@ -483,7 +483,7 @@ namespace LogonDataMerge
         /// <summary>
         /// パターンB（出力フォーマット１，個人コードと日付でマージ）
         /// </summary>
-        private static void MergePattarnB()
+        private static void MergePatternB()
         {
             // Pattern B: one row per key per working day, holding the earliest logon, the latest
             // logoff, their difference and a day-fraction serial.
@@ -728,13 +728,13 @@ namespace LogonDataMerge
                                 
                             }
 
-                            var timeDiv  = String.Empty;
+                            var timeDiff  = String.Empty;
                             var serial   = String.Empty;
                             // The difference is only produced when both times exist. It is the
                             // LogOffTime column minus the LogOnTime column. The custom format has
                             // no day or sign part, so a span of 25 h prints as "01:00:00".
                             if (DateTime.MinValue != logoff && DateTime.MinValue != logon)
-                            { timeDiv = (logoff - logon).ToString(@"hh\:mm\:ss"); }
+                            { timeDiff = (logoff - logon).ToString(@"hh\:mm\:ss"); }
                             // The serial is taken from the LogOffTime value alone. See
                             // SerialOutput.
                             if(DateTime.MinValue != logoff)
@@ -742,7 +742,7 @@ namespace LogonDataMerge
 
                             // The entry is always written back with all 8 fields, so the Split on
                             // the next update lines up by index.
-                            f = f + ',' + timeDiv + "," + serial + "," + values2[6] + "," + values2[7];
+                            f = f + ',' + timeDiff + "," + serial + "," + values2[6] + "," + values2[7];
 
                             // Remove followed by Add replaces the entry for this key.
                             mergedDict.Remove(values1[0]);
@@ -805,13 +805,13 @@ namespace LogonDataMerge
                                 // form appears.
                                 if (values1[2] == string.Empty && values1[3] != string.Empty)
                                 {
-                                    var timeDiv  = String.Empty;
+                                    var timeDiff  = String.Empty;
                                     var serial   = String.Empty;
                                     var daily    = DateTime.Parse(values1[3]);
                                     serial = SerialOutput(daily);
                                     // Only a logoff-only row gets a serial at first insert. The
                                     // diff stays empty until both times are known.
-                                    mergedDict.Add(values1[0], values1[0] + "," + values1[1] + "," + "," + values1[3] + "," + timeDiv + "," + serial + "," +values1[4] + "," + values1[5]);
+                                    mergedDict.Add(values1[0], values1[0] + "," + values1[1] + "," + "," + values1[3] + "," + timeDiff + "," + serial + "," +values1[4] + "," + values1[5]);
                                 }
                                 else if (values1[2] != string.Empty && values1[3] == string.Empty)
                                 {
@@ -880,7 +880,7 @@ namespace LogonDataMerge
             { licenceValues.Add(value, now.ToString()); }
 
             WriteLicenceFile(licenceValues);
-            if (CsvOutoutFiles(csvtext))
+            if (CsvOutputFiles(csvtext))
             { DeleteCsvFiles(files); }
             WriteLogFiles(csvtext);
         }
@@ -888,7 +888,7 @@ namespace LogonDataMerge
         /// <summary>
         /// パターンC（出力フォーマット２，個人コードと日付でマージ）
         /// </summary>
-        private static void MergePattarnC()
+        private static void MergePatternC()
         {
             // Pattern C: one row per key per working day, with separate logon and logoff dates and
             // times.
@@ -1243,7 +1243,7 @@ namespace LogonDataMerge
             { licenceValues.Add(value, now.ToString()); }
 
             WriteLicenceFile(licenceValues);
-            if (CsvOutoutFiles(csvtext))
+            if (CsvOutputFiles(csvtext))
             { DeleteCsvFiles(files); }
             WriteLogFiles(csvtext);
         }
@@ -1251,7 +1251,7 @@ namespace LogonDataMerge
         /// <summary>
         /// パターンD（出力フォーマット３，個人コードと日付でマージ）
         /// </summary>
-        private static void MergePattarnD()
+        private static void MergePatternD()
         {
             // Pattern D: one row per key per day, printed as date, key, logon HH:mm, logoff HH:mm,
             // then others.
@@ -1609,7 +1609,7 @@ namespace LogonDataMerge
             { licenceValues.Add(value, now.ToString()); }
 
             WriteLicenceFile(licenceValues);
-            if (CsvOutoutFiles(csvtext))
+            if (CsvOutputFiles(csvtext))
             { DeleteCsvFiles(files); }
             WriteLogFiles(csvtext);
         }
@@ -1617,7 +1617,7 @@ namespace LogonDataMerge
         /// <summary>
         /// パターンZ（出力フォーマット１，ファイルとして出力）
         /// </summary>
-        private static void MergePattarnZ()
+        private static void MergePatternZ()
         {
             // Pattern Z: every data row of every file is copied in input column order, with only
             // the quoting changed.
@@ -1701,7 +1701,7 @@ namespace LogonDataMerge
             { licenceValues.Add(value, now.ToString()); }
 
             WriteLicenceFile(licenceValues);
-            if (CsvOutoutFiles(csvtext))
+            if (CsvOutputFiles(csvtext))
             { DeleteCsvFiles(files); }
             WriteLogFiles(csvtext);
         }
@@ -1709,7 +1709,7 @@ namespace LogonDataMerge
         /// <summary>
         /// パターンZ2（出力フォーマット２，個人コードと日付でマージ）
         /// </summary>
-        private static void MergePattarnZ2()
+        private static void MergePatternZ2()
         {
             // Pattern Z2: one row per key per working day in a 25-column attendance layout. Only
             // the date, user ID, first logon and last logoff columns carry data.
@@ -2136,7 +2136,7 @@ namespace LogonDataMerge
             { licenceValues.Add(value, now.ToString()); }
 
             WriteLicenceFile(licenceValues);
-            if (CsvOutoutFiles(csvtext))
+            if (CsvOutputFiles(csvtext))
             { DeleteCsvFiles(files); }
             WriteLogFiles(csvtext);
         }
@@ -2169,7 +2169,7 @@ namespace LogonDataMerge
         /// </summary>
         /// <param name="inputcsvtext">書き出すCSVの元データ</param>
         /// <returns>書き出せたときtrue</returns>
-        private static bool CsvOutoutFiles(StringBuilder inputcsvtext)
+        private static bool CsvOutputFiles(StringBuilder inputcsvtext)
         {
             // With TimeStamp on, every run writes a new file named yyyyMMddHHmmss_<name>, and a
             // same-second rerun overwrites it. Otherwise rows are appended to one fixed file.
@@ -2224,7 +2224,7 @@ namespace LogonDataMerge
 
                 System.IO.FileInfo[] ListFiles = DirInfo.GetFiles();
 
-                var serchDay = DateTime.Today;
+                var searchDay = DateTime.Today;
 
                 if (ListFiles.Length > 0)
                 {
@@ -2236,7 +2236,7 @@ namespace LogonDataMerge
                         // Age is Today minus the last write time, counted in whole days. With a
                         // term of 7, a file written 7 days before today at any hour is deleted; a
                         // term of 0 deletes every archived file.
-                        var sa = serchDay - lastDay;
+                        var sa = searchDay - lastDay;
 
                         if (sa.Days >= SettingVariable.csvsaveterm)
                         { System.IO.File.Delete(SettingVariable.csvoutputfolder + @"/" + file.Name); }
@@ -2397,9 +2397,9 @@ namespace LogonDataMerge
         /// <summary>
         /// csvに入力する列名の設定
         /// </summary>
-        /// <param name="pattarn">出力形式</param>
+        /// <param name="pattern">出力形式</param>
         /// <returns>csvの列名</returns>
-        private static string ColumnPattarn(string pattarn)
+        private static string ColumnPattern(string pattern)
         {
             // Builds the header line for a pattern. Pattern A and any unknown name fall to the
             // final branch, which is the card-reader layout.
@@ -2410,7 +2410,7 @@ namespace LogonDataMerge
 
             // The headers are matched with the optional columns each pattern writes: an Other
             // column is listed only when its setting is non-empty.
-            if (pattarn == "B")
+            if (pattern == "B")
             {
                 if (SettingVariable.doublequoteflag)
                 {
@@ -2460,7 +2460,7 @@ namespace LogonDataMerge
                 }
 
             }
-            else if (pattarn == "C")
+            else if (pattern == "C")
             {
                 if (SettingVariable.doublequoteflag)
                 {
@@ -2509,7 +2509,7 @@ namespace LogonDataMerge
                     }
                 }
             }
-            else if (pattarn == "D")
+            else if (pattern == "D")
             {
                 if (SettingVariable.doublequoteflag)
                 {
@@ -2558,7 +2558,7 @@ namespace LogonDataMerge
                     }
                 }
             }
-            else if (pattarn == "Z")
+            else if (pattern == "Z")
             {
                 if (SettingVariable.doublequoteflag)
                 {
@@ -2569,7 +2569,7 @@ namespace LogonDataMerge
                     columntext = "LogOnOff,Datetime,Forced,ComputerName,UserName,AnyKeyword";
                 }
             }
-            else if(pattarn == "A2")
+            else if(pattern == "A2")
             {
                 if (SettingVariable.doublequoteflag)
                 {
@@ -2620,12 +2620,12 @@ namespace LogonDataMerge
                     }
                 }
             }
-            else if (pattarn == "Z2")
+            else if (pattern == "Z2")
             {
                 if (SettingVariable.doublequoteflag)
                 {
                     // The 25 fixed columns must stay in step with the padding counts in
-                    // MergePattarnZ2.
+                    // MergePatternZ2.
                     columntext = "\"#作業年月日\",\"ユーザーID\",\"ユーザー名\",\"職制コード\",\"職制名\",\"勤務開始時間\",\"勤務終了時間\",\"申請勤務開始時間\",\"申請勤務終了時間\",\"打刻開始時間\",\"打刻終了時間\",\"最初のログオン時間\",\"最終のログオフ時間\",\"無操作時間トータル（分）\",\"警告表示回数（休日）\",\"警告表示回数（出勤打刻）\",\"警告表示回数（退勤打刻）\",\"警告表示回数（通常勤務）\",\"警告表示回数（PC超過申請）\",\"警告表示回数（ネットワーク未接続）\",\"お知らせ表示回数\",\"通信切断回数\",\"ポリシーコード\",\"管理権限コード\",\"更新日\"";
                     if(SettingVariable.Other1 != string.Empty)
                     {
@@ -2782,9 +2782,9 @@ namespace LogonDataMerge
             { K_Logger.Write("Not Found UploadCSV"); return null; }
 
             
-            // Only pattern A sorts in descending order. MergePattarnA reverses its rows at the end
+            // Only pattern A sorts in descending order. MergePatternA reverses its rows at the end
             // to balance this.
-            if( SettingVariable.mergepattarn == "A")
+            if( SettingVariable.mergepattern == "A")
             {
                 // string.CompareTo is culture-sensitive, not ordinal.
                 Array.Sort(Files, delegate(FileInfo a, FileInfo b) { return -a.Name.CompareTo(b.Name); });
@@ -2809,14 +2809,14 @@ namespace LogonDataMerge
                 // that adds the header.
                 if (System.IO.File.Exists(SettingVariable.savefolder + @"/" + SettingVariable.csvname) == false)
                 {
-                    string columntext = ColumnPattarn(mtype);
+                    string columntext = ColumnPattern(mtype);
                     inputcsvtext.Append(columntext + Environment.NewLine);
                 }
                 else
                 {
                     if (SettingVariable.timestampflag)
                     {
-                        string columntext = ColumnPattarn(mtype);
+                        string columntext = ColumnPattern(mtype);
                         inputcsvtext.Append(columntext + Environment.NewLine);
                     }
                 }
@@ -2961,26 +2961,26 @@ namespace LogonDataMerge
         {
             // Returns the time of day as a fraction of a day measured from the boundary, truncated
             // to 3 decimals and printed in the current culture.
-            var dayTiem = logoff.ToOADate() % 1.0d;
+            var dayTime = logoff.ToOADate() % 1.0d;
             if (SettingVariable.dailytime != "00:00:00")
             {
                 var time1 = DateTime.Parse(SettingVariable.dailytime);
                 var time2 = time1.ToOADate() % 1.0d;
                 // Times before the boundary wrap forward. With a 05:00 boundary (0.208333), 17:00
                 // gives 0.5 and 02:00 gives 1 - (0.208333 - 0.083333) = 0.875.
-                if (dayTiem - time2 < 0)
+                if (dayTime - time2 < 0)
                 {
-                    dayTiem = 1 - (time2 - dayTiem);
+                    dayTime = 1 - (time2 - dayTime);
                 }
                 else
                 {
-                    dayTiem = dayTiem - time2;
+                    dayTime = dayTime - time2;
                 }
             }
             // Truncation, not rounding: 0.7089 becomes 0.708.
-            dayTiem = Math.Truncate(dayTiem * 1000.0d) / 1000.0d;
+            dayTime = Math.Truncate(dayTime * 1000.0d) / 1000.0d;
 
-            return dayTiem.ToString();
+            return dayTime.ToString();
         }
 
         

@@ -29,7 +29,7 @@ namespace LogonDataMerge
         /// <summary>
         /// Selects the merge pattern: A, A2, B, C, D, Z or Z2.
         /// </summary>
-        static public string mergepattarn = "A";
+        static public string mergepattern = "A";
 
         //CSV出力設定：リミット停止状態：合算対象
         static public bool includeforcedflag = true;

@@ -170,7 +170,7 @@ namespace LogonDataMerge
             var mergedCheck = new List<string>();
             // Rows are gathered here and not straight into csvtext, because the whole list is
             // reversed before output.
-            List<string> sbf = new List<string>();
+            List<string> csvlines = new List<string>();
             
             foreach (System.IO.FileInfo file in files)
             {
@@ -285,7 +285,7 @@ namespace LogonDataMerge
                                             { sb.Append("\",\"" + other2); }
                                             sb.Append("\"");
 
-                                            sbf.Add(sb.ToString());
+                                            csvlines.Add(sb.ToString());
                                         }
                                         else
                                         {
@@ -301,7 +301,7 @@ namespace LogonDataMerge
                                             if (other2 != string.Empty)
                                             { sb.Append("," + other2); }
 
-                                            sbf.Add(sb.ToString());
+                                            csvlines.Add(sb.ToString());
                                         }
 
                                         // Every emitted key is recorded, including repeats; the
@@ -319,8 +319,8 @@ namespace LogonDataMerge
             // Files were read newest name first, so reversing restores ascending file order.
             // Within each file the rows end up last row first. With files F1 and F2 the output is
             // F1 rows n..1, then F2 rows n..1.
-            sbf.Reverse();
-            foreach (string s in sbf)
+            csvlines.Reverse();
+            foreach (string s in csvlines)
             {
                 csvtext.Append(s);
                 csvtext.Append(Environment.NewLine);
@@ -361,7 +361,7 @@ namespace LogonDataMerge
             checkColumnLine(csvtext, "A2");
 
             var mergedCheck = new List<string>();
-            List<string> sbe = new List<string>();
+            List<string> csvlines = new List<string>();
             
             foreach (System.IO.FileInfo file in files)
             {
@@ -428,7 +428,7 @@ namespace LogonDataMerge
                                             { sb.Append("\",\"" + other2); }
                                             sb.Append("\"");
 
-                                            sbe.Add(sb.ToString());
+                                            csvlines.Add(sb.ToString());
                                         }
                                         else
                                         {
@@ -442,7 +442,7 @@ namespace LogonDataMerge
                                             if (other2 != string.Empty)
                                             { sb.Append("," + other2); }
 
-                                            sbe.Add(sb.ToString());
+                                            csvlines.Add(sb.ToString());
                                         }
 
                                         mergedCheck.Add(keydata);
@@ -457,8 +457,8 @@ namespace LogonDataMerge
 
             // A2 files were read by ascending name, so after the reverse the last file's last row
             // comes first.
-            sbe.Reverse();
-            foreach (string s in sbe)
+            csvlines.Reverse();
+            foreach (string s in csvlines)
             {
                 csvtext.Append(s);
                 csvtext.Append(Environment.NewLine);

@@ -46,8 +46,6 @@ namespace GetClientSetting.Controllers
 
                 var fmtDate = nowDate.ToString("yyyyMMddHHmmss");
 
-                string toFileName = string.Empty;
-
                 //csvNoがブランクなら日付
                 if (csvNo == string.Empty)
                 {
@@ -56,7 +54,7 @@ namespace GetClientSetting.Controllers
 
                 // GetFileName drops any directory part of the client value, so the file stays
                 // under Data.
-                toFileName = root + @"/" + Path.GetFileName(csvNo) + "_" + fmtDate + ".csv";
+                string toFileName = root + @"/" + Path.GetFileName(csvNo) + "_" + fmtDate + ".csv";
 
                 // This illustrates how to get the file names for uploaded files.
                 foreach (var file in provider.FileData)
